@@ -8,6 +8,7 @@ using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
 using System.Security.Cryptography ;
 using System.Web.Configuration;
+using System.Configuration;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -1043,7 +1044,7 @@ public class DbClass : System.Web.UI.Page
                  cmd.ExecuteNonQuery();
                  cmd.CommandText="alter table "+tb+" ADD Constraint  PrimaryKey primary key(id)";cmd.ExecuteNonQuery();
              }else{
-                MySqlCommand cmd2=new MySqlCommand("create table "+tb+"(id int auto_increment, xh int,bm varchar(50),bh int, primary key(id))type=myisam default charset utf8",(MySqlConnection)con);
+                MySqlCommand cmd2=new MySqlCommand("create table "+tb+"(id int auto_increment, xh int,bm varchar(50),bh int, primary key(id))engine=myisam default charset utf8",(MySqlConnection)con);
                  cmd2.ExecuteNonQuery();
              }
              DataTable dt2 =getdt("select * from ff_listxm where lb=3 and instr(fbm,'"+dr["bm"]+"')>0 and not(datatype is null) Order by bh");
@@ -1143,7 +1144,7 @@ public class DbClass : System.Web.UI.Page
             tb=dr4["table_name"].ToString();//表名
             if (tb.Substring(0,4) != "~TMP")
             {
-                cmdMysql.CommandText = "create table " + tb + "(id int auto_increment, xh int, primary key(id))type=myisam default charset utf8";
+                cmdMysql.CommandText = "create table " + tb + "(id int auto_increment, xh int, primary key(id))engine=myisam default charset utf8";
                 cmdMysql.ExecuteNonQuery();
 
                 DataTable dt2 =conAccess.GetOleDbSchemaTable(OleDbSchemaGuid.Columns,new object[] { null, null,tb }) ;
@@ -1220,14 +1221,12 @@ public class DbClass : System.Web.UI.Page
         //重新建一个数据库密码为空                
         Catalog MyCat2= new Catalog();
         MyCat2.Create("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" +path +";Jet OLEDB:Engine Type=5");
-        Marshal.FinalReleaseComObject(MyCat2.ActiveConnection);
-        Marshal.FinalReleaseComObject(MyCat2);
         OleDbConnection conAccess = new OleDbConnection("Provider=Microsoft.Jet.OleDb.4.0; Data Source=" + path);
         conAccess.Open();
         MySqlConnection conMysql = new MySqlConnection(System.Configuration.ConfigurationManager.AppSettings["MySqlconstr"]);
         conMysql.Open();
         DataTable dt = new DataTable();
-        myda = new MySqlDataAdapter("select table_name from information_schema.tables where TABLE_SCHEMA='ffzxdata' or ENGINE='InnoDB'", conMysql);
+        myda = new MySqlDataAdapter("select table_name from information_schema.tables where TABLE_SCHEMA='ffzxdata'", conMysql);
         myda.Fill(dt);
 
         OleDbCommand cmdAccess = new OleDbCommand();

@@ -237,7 +237,7 @@ public partial class admin_find : System.Web.UI.Page
                 Session["screenwhr"] = "ty-0:" + whr;
                 Response.Write("<script>top."
                     + (mlbm == "004" ? "jkiframe" : "mainiframe")
-                    + ".mainiframe1.location.href('" + oldurl + (oldurl.IndexOf("?") < 0 ? "?" : "&")
+                    + ".mainiframe1.location.href=('" + oldurl + (oldurl.IndexOf("?") < 0 ? "?" : "&")
                     + "mlbm=" + mlbm + "');</script>");
             }
             else
@@ -264,7 +264,7 @@ public partial class admin_find : System.Web.UI.Page
                         Btn_ok.Text = "继续查找";
                         Response.Write("<script>top."
                             + (mlbm == "004" ? "jkiframe" : "mainiframe")
-                            + ".mainiframe1.location.href('" + oldurl + (oldurl.IndexOf("?") < 0 ? "?" : "&")
+                            + ".mainiframe1.location.href=('" + oldurl + (oldurl.IndexOf("?") < 0 ? "?" : "&")
                             + "mlbm=" + mlbm + "" + "&find=1');</script>");
                     }
                     else

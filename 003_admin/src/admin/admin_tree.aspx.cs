@@ -272,11 +272,11 @@ public partial class admin_tree : System.Web.UI.Page
         } 
        if (inputtype == "1")
         {
-            Response.Write("<script>top.mainiframe.mainiframe1.location.href('admin_main.aspx?mlbm=" + mlbm + "');</script>");
+            Response.Write("<script>top.mainiframe.mainiframe1.location.href=('admin_main.aspx?mlbm=" + mlbm + "');</script>");
         }
         else if (inputtype == "4")
         {
-            Response.Write("<script>top.mainiframe.location.href('teacher_djedit.aspx?csbm=" + sel + "');</script>");
+            Response.Write("<script>top.mainiframe.location.href=('teacher_djedit.aspx?csbm=" + sel + "');</script>");
         }
         Response.End();
     }

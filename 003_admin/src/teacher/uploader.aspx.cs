@@ -143,7 +143,7 @@ public class DetailsTextTemplate : System.Web.UI.ITemplate
     private int templateType;
     private int ddlindex;
     private DataTable ddldt;//列表选项集
-    public DetailsTextTemplate(int type, string controlId, Object nr, DataTable ddl_dt, int ddl_index, string com_str)
+    public DetailsTextTemplate(int type, string controlId, Object nr, DataTable ddl_dt, int ddl_index, string com_str=null)
     {
         //初始化列
         this.templateType = type;

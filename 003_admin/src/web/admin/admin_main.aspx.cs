@@ -1262,7 +1262,7 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
         Session["defaultset"] = whr;
         Response.Write("<script>top.mainiframe.main_iframe1.style.display = 'none';</script>");
         Response.Write("<script>top.mainiframe.main_iframe2.style.display = '';</script>");
-        Response.Write("<script>top.mainiframe.mainiframe2.location.href('admin_list.aspx?mlbm=207');</script>");
+        Response.Write("<script>top.mainiframe.mainiframe2.location.href=('admin_list.aspx?mlbm=207');</script>");
     }
     public void cs_填加定时()
     {
@@ -1281,7 +1281,7 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
     {
         DataRow dtr1 = dt_main.Rows[DetailsView1.PageIndex];
         string usersfh = dtr1["usersfh"].ToString();
-        Response.Write("<script>top.mainiframe.mainiframe1.location.href('admin_main.aspx?mlbm=211&whr=ty-5:usersfh=~" + usersfh + "~');</script>");
+        Response.Write("<script>top.mainiframe.mainiframe1.location.href=('admin_main.aspx?mlbm=211&whr=ty-5:usersfh=~" + usersfh + "~');</script>");
     }
     public void ff_loadimg(string path)
     {

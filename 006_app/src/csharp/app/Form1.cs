@@ -65,7 +65,7 @@ namespace WindowsFormsApplication1
         private void datacopy_Tick(object sender, EventArgs e)
         { 
             string source, target, Fdatenow, fname, fnamesource,fnamesourcenew,fnametarget;
-            OleDbConnection conn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=|DataDirectory|\\psych.mdb");
+            OleDbConnection conn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=|DataDirectory|\\ffzxdata.mdb");
             conn.Open();
             OleDbCommand cmd = new OleDbCommand("select top 1 copypath,copydate from cs_system", conn);
             OleDbDataReader dr = cmd.ExecuteReader(); dr.Read();
@@ -143,7 +143,7 @@ namespace WindowsFormsApplication1
         }
         private void Timer_cs()
         {
-            OleDbConnection conn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=|DataDirectory|\\psych.mdb");
+            OleDbConnection conn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=|DataDirectory|\\ffzxdata.mdb");
             conn.Open();
             da = new OleDbDataAdapter("select * from cs_timer", conn);
             dt = new DataTable(); da.Fill(dt);
@@ -189,7 +189,7 @@ namespace WindowsFormsApplication1
             int n = int.Parse(tt.Split('_')[0]);
             int period = int.Parse(tt.Split('_')[1]);
             string xmbm = dt.Rows[n]["xmbm"].ToString();
-            OleDbConnection conn2 = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=|DataDirectory|\\psych.mdb");
+            OleDbConnection conn2 = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=|DataDirectory|\\ffzxdata.mdb");
             conn2.Open();
             for (int s = 0; s < 3; s++)
             {

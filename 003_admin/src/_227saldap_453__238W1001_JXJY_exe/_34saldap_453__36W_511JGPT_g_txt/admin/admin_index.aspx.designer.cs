@@ -1,0 +1,5 @@
+public partial class admin_index
+{
+    protected System.Web.UI.HtmlControls.HtmlGenericControl leftiframe;
+    protected System.Web.UI.HtmlControls.HtmlGenericControl mainiframe1;
+}

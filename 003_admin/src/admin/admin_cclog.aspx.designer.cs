@@ -1,0 +1,4 @@
+public partial class admin_cclog
+{
+    protected System.Web.UI.WebControls.RadioButtonList radlSex;
+}

@@ -1,0 +1,5 @@
+public partial class admin_find
+{
+    protected System.Web.UI.WebControls.DetailsView DetailsView1;
+    protected System.Web.UI.WebControls.Button Btn_ok;
+}

@@ -1,0 +1,4 @@
+public partial class admin_tree
+{
+    protected System.Web.UI.WebControls.TreeView TreeView1;
+}

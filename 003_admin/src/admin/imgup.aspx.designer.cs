@@ -1,0 +1,4 @@
+public partial class imgup
+{
+    protected System.Web.UI.WebControls.Label Label_msg;
+}

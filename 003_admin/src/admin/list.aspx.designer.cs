@@ -1,0 +1,4 @@
+public partial class admin_list
+{
+    protected System.Web.UI.WebControls.GridView GridView1;
+}

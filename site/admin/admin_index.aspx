@@ -1,0 +1,20 @@
+<%@ Page Language="C#" Inherits="admin_index" EnableEventValidation="false" %>
+<!DOCTYPE html>
+<html>
+<head><meta charset="utf-8" /><title>管理</title>
+<script type="text/javascript" src="../js/ffzx.js"></script>
+</head>
+<body style="margin:0">
+<table style="width:100%;height:calc(100vh - 4px);border-collapse:collapse">
+<tr>
+<td style="width:180px;vertical-align:top;padding:0">
+<iframe name="leftiframe" id="leftiframe" runat="server" style="width:180px;height:calc(100vh - 8px);border:0"></iframe>
+</td>
+<td style="vertical-align:top;padding:0">
+<div id="main_iframe1"><iframe name="mainiframe1" id="mainiframe1" runat="server" style="width:100%;height:calc(100vh - 8px);border:0"></iframe></div>
+<div id="main_iframe2" style="display:none"><iframe name="mainiframe2" id="mainiframe2" style="width:100%;height:calc(100vh - 8px);border:0"></iframe></div>
+</td>
+</tr>
+</table>
+</body>
+</html>

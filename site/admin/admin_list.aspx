@@ -1,0 +1,27 @@
+<%@ Page Language="C#" Inherits="admin_list" EnableEventValidation="false" %>
+<!DOCTYPE html>
+<html>
+<head><meta charset="utf-8" /><title>选题</title>
+<script type="text/javascript" src="../js/ffzx.js"></script>
+</head>
+<body>
+<form id="fmain" runat="server">
+<input type="hidden" name="smty" id="smty" />
+<input type="hidden" name="smt" id="smt" />
+<input type="hidden" name="scrollTop" id="scrollTop" value="<%= scrollTop %>" />
+<div><%= dtr["title"] %>　
+<% exbutton(); %>
+<asp:Button ID="excmd" runat="server" Text="确定选题" OnCommand="ok_click" />
+<asp:Button ID="btn_page" runat="server" Text="分页/全部" OnCommand="GridView1_Pageyn" />
+</div>
+<asp:GridView ID="GridView1" runat="server" DataKeyNames="id" AutoGenerateColumns="false" AllowPaging="true" PageSize="15" AllowSorting="true"
+    Width="100%" OnRowCommand="GridView1_RowCommand" OnPageIndexChanging="GridView1_PageIndexChanging" OnPageIndexChanged="GridView1_PageIndexChanged"
+    OnSorting="GridView1_Sorting" OnRowCreated="GridView1_RowCreated" OnRowDataBound="GridView1_RowDataBound">
+    <Columns>
+        <asp:TemplateField ItemStyle-Width="30"><ItemTemplate><asp:CheckBox ID="ckb" runat="server" /></ItemTemplate></asp:TemplateField>
+        <asp:TemplateField HeaderText="序号" ItemStyle-Width="60"><ItemTemplate><%# Container.DataItemIndex + 1 %></ItemTemplate></asp:TemplateField>
+    </Columns>
+</asp:GridView>
+</form>
+</body>
+</html>
