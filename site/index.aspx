@@ -17,7 +17,7 @@
 </table>
 </form>
 <% } else { %>
-<iframe name="topiframe" id="topiframe" style="width:100%;height:40px;border:0" srcdoc="<body style='margin:4px;font-size:14px'><span id=topmsg_csname></span>　<span id=topmsg_timer></span>　<span id=topmsg></span><span style='float:right'><%= Session["username"] %>　<a href='index.aspx?Sub=Logout' target=_top>退出</a></span></body>"></iframe>
+<iframe name="topiframe" id="topiframe" style="width:100%;height:40px;border:0" srcdoc="<body style='margin:4px;font-size:14px'><span id=topmsg_csname></span>　<span id=topmsg_timer></span>　<span id=topmsg></span><span style='float:right'><a href=# onclick=&quot;var d=top.document;d.getElementById('jkiframe').style.display='none';d.getElementById('mainiframe').style.display='';return false&quot;>主页</a>　<%= Session["username"] %>　<a href='index.aspx?Sub=Logout' target=_top>退出</a></span></body>"></iframe>
 <iframe name="mainiframe" id="mainiframe" src="<%= mainurl %>" style="width:100%;height:calc(100vh - 110px);border:0"></iframe>
 <iframe name="jkiframe" id="jkiframe" style="display:none;width:100%;height:calc(100vh - 110px);border:0"></iframe>
 <div><span id="bottommsg1"></span>　<span id="bottommsg2"></span></div>
