@@ -5,7 +5,7 @@
 <script type="text/javascript" src="../js/ffzx.js"></script>
 </head>
 <body>
-<form id="fmain" runat="server" enctype="multipart/form-data">
+<form id="fmain" runat="server">
 <input type="hidden" name="smty" id="smty" />
 <input type="hidden" name="scrollTop" id="scrollTop" value="<%= scrollTop %>" />
 <% if (dt_main == null) { %>
@@ -57,5 +57,10 @@
 <% } %>
 <% } %>
 </form>
+<script type="text/javascript">
+// plain posts go url-encoded: Mono reads the names of multipart fields byte by byte, so names such as
+// DetailsView1$审核 or GridView1$ctl01$题号 would not be found; files are sent by ajaxcmd/excommand_imgup
+document.getElementById("fmain").enctype = "application/x-www-form-urlencoded";
+</script>
 </body>
 </html>

@@ -7,7 +7,7 @@
 <body>
 <form id="fmain" runat="server">
 <input type="hidden" name="smty" id="smty" />
-<input type="hidden" name="djid" id="djid" />
+<input type="hidden" name="djid" id="djid" value="<%= djid %>" />
 <input type="hidden" name="gvindex" id="gvindex" value="<%= gvindex %>" />
 <input type="hidden" name="gvpage" id="gvpage" value="<%= gvpage %>" />
 <input type="hidden" name="pagesize" id="pagesize" value="<%= pagesize %>" />

@@ -55,13 +55,15 @@ function ajaxcmd(cmd, msg) {
     }
     if (f && hasfile && document.getElementById("msg_iframe")) {
         // file upload: the answer (progress page) is shown in the page's msg_iframe
-        var oldaction = f.action, oldtarget = f.target;
+        var oldaction = f.action, oldtarget = f.target, oldenctype = f.enctype;
         document.getElementById("msg_iframe").style.display = "";
         f.action = url;
         f.target = "msg_iframe";
+        f.enctype = "multipart/form-data";
         f.submit();
         f.action = oldaction;
         f.target = oldtarget;
+        f.enctype = oldenctype;
         return false;
     }
     var xhr = new XMLHttpRequest();
@@ -72,7 +74,8 @@ function ajaxcmd(cmd, msg) {
             else alert("出错了：" + xhr.status);
         }
     };
-    xhr.send(f ? new FormData(f) : null);
+    // url-encoded unless a file goes with it (Mono reads multipart field names byte by byte)
+    xhr.send(f ? (hasfile ? new FormData(f) : new URLSearchParams(new FormData(f))) : null);
     return false;
 }
 
@@ -96,7 +99,6 @@ function excommand_imgup(id, field) {
         return false;
     }
     var f = ff_form();
-    f.encoding = "multipart/form-data";
     f.enctype = "multipart/form-data";
     return excommand(field + "_" + id);
 }

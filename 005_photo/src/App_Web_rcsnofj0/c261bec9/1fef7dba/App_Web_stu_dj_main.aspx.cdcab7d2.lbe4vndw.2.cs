@@ -524,19 +524,19 @@ public class stu_dj_main : System.Web.UI.Page, System.Web.SessionState.IRequires
                 index++;
                 currentTx = Convert.ToInt16(row["tx"]);
                 string txname = Convert.ToString(MyClass.getidobj("select txname from cs_tx where bh=" + currentTx, null));
-                control = ParseControl("<input type='Button' onclick=\"javascript:showtx(" + index + "," + currentTx + ")\" style='width: 70px' value='" + txname + "'/>");
+                control = new LiteralControl("<input type='Button' onclick=\"javascript:showtx(" + index + "," + currentTx + ")\" style='width: 70px' value='" + txname + "'/>");
                 Panel1.Controls.Add(control);
                 Panel1.Controls.Add(control);
             }
         }
-        control = ParseControl("<input type='Button' onclick=\"javascript:showtx(" + index + ",0)\" style='width: 70px' value='全部'/>");
+        control = new LiteralControl("<input type='Button' onclick=\"javascript:showtx(" + index + ",0)\" style='width: 70px' value='全部'/>");
         Panel1.Controls.Add(control);
         Panel1.Controls.Add(control);
     }
 
     public void sjnr()
     {
-        Control button = ParseControl("<asp:Button Text = '按' ID = 'myButton2' commandargument = 'b' runat = 'server' />");
+        Control button = new LiteralControl("<asp:Button Text = '按' ID = 'myButton2' commandargument = 'b' runat = 'server' />");
         Panel1.Controls.Add(button);
         xh = 0;
         int count = 0;

@@ -197,7 +197,7 @@ public partial class stu_dj_index :System.Web.UI.Page
                                 TimeSpan chasj_in = DateTime.Now - kssj;
                                 if (chasj_in.TotalMinutes > cslong_in)
                                 {
-                                    Response.Redirect("stu_msg.aspx?cslongin=" + cslong_in);
+                                    Response.Redirect("stu_msg.aspx?cslongj=" + cslong_in);
                                 }
                         }
 
