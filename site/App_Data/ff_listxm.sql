@@ -136,7 +136,7 @@ INSERT INTO ff_listxm (lb,fbm,bh,tword,title,datatype,maxlen,listxm,fxm,upxm,loa
 (3,'205',4,'yn','可选',11,0,1,1,1,1,NULL,NULL,NULL,NULL),
 -- cs_tk (question bank)
 (3,'207',1,'tlbm','题类',130,50,1,1,1,1,NULL,NULL,'60px',NULL),
-(3,'207',2,'tx','题型',3,0,1,1,1,1,1,'Select bh,txname FROM cs_tx','40px',NULL),
+(3,'207',2,'tx','题型',3,0,1,1,1,1,1,'Select bm,txname FROM cs_tx','40px',NULL),
 (3,'207',3,'题号','题号',3,0,1,1,1,1,NULL,NULL,'40px',NULL),
 (3,'207',4,'题干','题干',130,0,1,1,1,1,NULL,NULL,NULL,NULL),
 (3,'207',5,'选项','选项',130,0,0,1,1,1,NULL,NULL,NULL,NULL),
@@ -152,7 +152,7 @@ INSERT INTO ff_listxm (lb,fbm,bh,tword,title,datatype,maxlen,listxm,fxm,upxm,loa
 (3,'207',15,'picture','图片',128,0,0,1,1,0,3,NULL,NULL,NULL),
 -- cs_st (questions of a paper: stbm = cs_sj.bm, yid = cs_tk.id)
 (3,'206',1,'tlbm','题类',130,50,1,1,1,1,NULL,NULL,'60px',NULL),
-(3,'206',2,'tx','题型',3,0,1,1,1,1,1,'Select bh,txname FROM cs_tx','40px',NULL),
+(3,'206',2,'tx','题型',3,0,1,1,1,1,1,'Select bm,txname FROM cs_tx','40px',NULL),
 (3,'206',3,'题号','题号',3,0,1,1,1,1,NULL,NULL,'40px',NULL),
 (3,'206',4,'题干','题干',130,0,1,1,1,1,NULL,NULL,NULL,NULL),
 (3,'206',5,'选项','选项',130,0,0,1,1,1,NULL,NULL,NULL,NULL),
