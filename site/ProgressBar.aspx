@@ -1,6 +1,7 @@
 <!--<%@ Page Language="C#" %>-->
 <html>
 <head>
+<meta http-equiv="Content-Type" content="text/html; charset=utf-8" />
 <title>Progress</title>
 <style type="text/css">
 #ProgressBarSide { width: 300px; height: 16px; border: 1px solid #6699cc; margin: 40px auto 8px auto; }

@@ -7,7 +7,7 @@ namespace ASP
     [System.Runtime.CompilerServices.CompilerGlobalScope]
     public class global_asax : HttpApplication
     {
-        DbClass MyClass = new DbClass();
+        DbClass MyClass => new DbClass();
 
         private void Application_Start(object sender, EventArgs e)
         {

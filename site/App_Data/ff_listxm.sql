@@ -33,17 +33,18 @@ INSERT INTO ff_listxm (lb,bh,bm,tword,title,datatype,purview,slt,orderby) VALUES
 (2,14,'205','cs_stjg','试题结构',1,'000001003004','Select * FROM cs_stjg','xh,id'),
 (2,15,'204','cs_lx','练习',1,'000001003005','Select * FROM cs_lx','xh,id');
 
--- pages that are no table: 成绩查询 (admin_main builds its query; grid only), 004 monitor (online_main; tword ff_cj
--- names the grade export, no xlsmb), trees for admin_tree (treesource=2: name,code pairs; 704 gets where csjd=2 from Aonline)
-INSERT INTO ff_listxm (lb,bh,bm,tword,title,purview,showty,orderby,parameterval,slt,MySqlslt) VALUES
-(2,21,'301','cs_xy','成绩查询','000001002006',2,'csbm,xyfz,xyxh',NULL,NULL,NULL),
-(2,22,'004','ff_cj','考场监控',NULL,2,'xyfz,xyxh,xh,id',NULL,NULL,NULL),
-(2,31,'701','cs_sj','试卷',NULL,NULL,NULL,'admin_tree.aspx?treemode=4&treesource=2',
+-- pages that are no table: 成绩查询 (admin_main builds its query; grid only; its menu link asks Headertype=0, so that
+-- 导出 writes the grid columns ticked in the header), 004 monitor (online_main; tword ff_cj names the grade export,
+-- no xlsmb), trees for admin_tree (treesource=2: name,code pairs; 704 gets where csjd=2 from Aonline)
+INSERT INTO ff_listxm (lb,bh,bm,tword,title,purview,showty,orderby,parameterty,parameterval,slt,MySqlslt) VALUES
+(2,21,'301','cs_xy','成绩查询','000001002006',2,'csbm,xyfz,xyxh',4,'admin_main.aspx?Headertype=0',NULL,NULL),
+(2,22,'004','ff_cj','考场监控',NULL,2,'xyfz,xyxh,xh,id',NULL,NULL,NULL,NULL),
+(2,31,'701','cs_sj','试卷',NULL,NULL,NULL,NULL,'admin_tree.aspx?treemode=4&treesource=2',
  'Select sjname,bm FROM cs_sj order by bm','Select sjname,bm FROM cs_sj order by bm'),
-(2,32,'703','cs_cs','培训/考试项目',NULL,NULL,NULL,'admin_tree.aspx?treemode=4&treesource=2',
+(2,32,'703','cs_cs','培训/考试项目',NULL,NULL,NULL,NULL,'admin_tree.aspx?treemode=4&treesource=2',
  'Select pxname,cs_px.bm as pxbm,csname,cs_cs.bm as csbm FROM cs_px LEFT JOIN cs_cs on cs_cs.bm like cs_px.bm+''%'' order by cs_px.bm,cs_cs.bm',
  'Select pxname,cs_px.bm as pxbm,csname,cs_cs.bm as csbm FROM cs_px LEFT JOIN cs_cs on cs_cs.bm like CONCAT(cs_px.bm,''%'') order by cs_px.bm,cs_cs.bm'),
-(2,33,'704','cs_cs','考试项目',NULL,NULL,NULL,'admin_tree.aspx?treemode=3&treesource=2',
+(2,33,'704','cs_cs','考试项目',NULL,NULL,NULL,NULL,'admin_tree.aspx?treemode=3&treesource=2',
  'Select pxname,cs_px.bm as pxbm,csname,cs_cs.bm as csbm FROM cs_px INNER JOIN cs_cs on cs_cs.bm like cs_px.bm+''%''',
  'Select pxname,cs_px.bm as pxbm,csname,cs_cs.bm as csbm FROM cs_px STRAIGHT_JOIN cs_cs on cs_cs.bm like CONCAT(cs_px.bm,''%'')');
 

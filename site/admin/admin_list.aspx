@@ -7,7 +7,8 @@
 <body>
 <form id="fmain" runat="server">
 <input type="hidden" name="smty" id="smty" />
-<input type="hidden" name="smt" id="smt" />
+<%-- smt goes back with the page: a header filter (myddl_<i>_<field>) stays on when the checked rows are copied --%>
+<input type="hidden" name="smt" id="smt" value="<%: Request.Form["smt"] %>" />
 <input type="hidden" name="scrollTop" id="scrollTop" value="<%= scrollTop %>" />
 <div><%= dtr["title"] %>　
 <% exbutton(); %>
@@ -22,6 +23,14 @@
         <asp:TemplateField HeaderText="序号" ItemStyle-Width="60"><ItemTemplate><%# Container.DataItemIndex + 1 %></ItemTemplate></asp:TemplateField>
     </Columns>
 </asp:GridView>
+<%-- the header filter list is made anew at each binding: it gets back the value it was posted with,
+     so that the filter (and the row numbers the page counts in) stays the same for the next post --%>
+<% string myddl = Request.Form["smt"] + ""; if (myddl.StartsWith("myddl_") && myddl.Length > 8) { string ddlname = "GridView1$ctl01$" + myddl.Substring(8); %>
+<script type="text/javascript">
+var ddl = document.getElementsByName("<%= ddlname %>")[0];
+if (ddl) ddl.value = "<%= HttpUtility.JavaScriptStringEncode(Request.Form[ddlname] + "") %>";
+</script>
+<% } %>
 </form>
 </body>
 </html>

@@ -6,7 +6,8 @@
 </head>
 <body>
 <form id="fmain" runat="server">
-<input type="hidden" name="smty" id="smty" />
+<%-- smty goes back with the page: a header filter (myddl_<i>_<field>) stays on for the next post (select, save, page) --%>
+<input type="hidden" name="smty" id="smty" value="<%: Request.Form["smty"] %>" />
 <input type="hidden" name="scrollTop" id="scrollTop" value="<%= scrollTop %>" />
 <% if (dt_main == null) { %>
 <p>未注册或试用期已满。</p>
@@ -55,6 +56,14 @@
 </asp:GridView>
 </asp:Panel>
 <% } %>
+<% } %>
+<%-- the header filter list is made anew at each binding: it gets back the value it was posted with,
+     so that the filter (and the row numbers the page counts in) stays the same for the next post --%>
+<% string myddl = Request.Form["smty"] + ""; if (myddl.StartsWith("myddl_") && myddl.Length > 8) { string ddlname = "GridView1$ctl01$" + myddl.Substring(8); %>
+<script type="text/javascript">
+var ddl = document.getElementsByName("<%= ddlname %>")[0];
+if (ddl) ddl.value = "<%= HttpUtility.JavaScriptStringEncode(Request.Form[ddlname] + "") %>";
+</script>
 <% } %>
 </form>
 <script type="text/javascript">

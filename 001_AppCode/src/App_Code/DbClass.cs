@@ -337,7 +337,7 @@ public class DbClass : System.Web.UI.Page
                     stdtt = stdtt + sttb  + ",";
                     stdtz +=(dtr[i] == DBNull.Value || dtr[i].ToString ()=="")?"null":
                             myty=="String"?"'" + dtr[i].ToString ().Replace("'", "''") + "'":
-                            (myty == "DateTime")?"CDate('" + dtr[i].ToString () + "')":(myty=="MySqlDateTime")?"str_to_date('"+dtr[i].ToString ()+"','%Y/%c/%e %T')":
+                            (myty == "DateTime")?"CDate('" + dtr[i].ToString () + "')":(myty=="MySqlDateTime")?"str_to_date('"+dtr[i].ToString ()+"','%c/%e/%Y %T')":
                             dtr[i].ToString ();
                     stdtz +=  ",";
                 }
@@ -357,7 +357,7 @@ public class DbClass : System.Web.UI.Page
                     if (!(myty == "Byte[]" && dtr[i] != DBNull.Value))
                     {
                         stdtt = stdtt + sttb + "=";
-                        stdtt += (dtr[i] == DBNull.Value || dtr[i].ToString() == "") ? "null" : myty == "String" ? "'" + dtr[i].ToString().Replace("'", "''") + "'" : (myty == "DateTime") ? "CDate('" + dtr[i].ToString() + "')" : (myty == "MySqlDateTime") ? "str_to_date('" + dtr[i].ToString() + "','%Y/%c/%e %T')" : dtr[i].ToString();
+                        stdtt += (dtr[i] == DBNull.Value || dtr[i].ToString() == "") ? "null" : myty == "String" ? "'" + dtr[i].ToString().Replace("'", "''") + "'" : (myty == "DateTime") ? "CDate('" + dtr[i].ToString() + "')" : (myty == "MySqlDateTime") ? "str_to_date('" + dtr[i].ToString() + "','%c/%e/%Y %T')" : dtr[i].ToString();
                         stdtt += ",";
                     }
                 }
@@ -663,12 +663,12 @@ public class DbClass : System.Web.UI.Page
      {
         Process[] ps = Process.GetProcesses();
          foreach (Process p in ps)
-         {
+         try{
              if (p.ProcessName.ToLower().IndexOf(processname.ToLower()) >= 0)
              {
                  p.Kill() ;
              }
-         }
+         }catch{}
      }
 
      public void timer_st()

@@ -19,7 +19,7 @@ public partial class online_main : System.Web.UI.Page
 
     protected int id;
     protected int xyfz, xyxh, xh, lbh, ryzs, radindex;
-    protected int Headertype;
+    protected int Headertype=1;
     protected int i, dtindex, gvindex, gvpage, pagesize;
     protected string purview;
     protected string mlbm, sql, str, stxh, lb, ip, csbm;

@@ -344,11 +344,11 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
     }
     protected void DetailsView1_ItemDeleting(Object sender, CommandEventArgs e)
     {
-        DetailsView1.DataKey["ID"].ToString();
+        DetailsView1.DataKey[0].ToString();
         int dtindex=DetailsView1.PageIndex;
         dt_main.Rows.RemoveAt(dtindex);
         string ss = Convert.ToString(dtr0["TWORD"]);
-        sql= "DELETE FROM " + ss + " WHERE ID=" + Convert.ToInt32(DetailsView1.DataKey["ID"]);
+        sql= "DELETE FROM " + ss + " WHERE ID=" + Convert.ToInt32(DetailsView1.DataKey[0]);
         MyClass.runsql(sql, null);
         DetailsView1_Bing();
         GridView1_Bing();
@@ -449,7 +449,7 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
                     }
                     else if (tp == "MySqlDateTime")
                     {
-                        dtr1[tword] = new MySqlDateTime(ss);
+                        dtr1[tword] = new MySqlDateTime(Convert.ToDateTime(ss));
                     }
                     else
                     {
@@ -869,7 +869,7 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
             string fileExt = System.IO.Path.GetExtension(FileUpload1.FileName).ToLower();
             if (fileExt != ".xls"||FileUpload1.PostedFile.ContentLength>1024000)
             {
-                Label1.Text = "文件类型或者文件大小超出１Ｍ或者文件类型不对";
+                Response.Write(Label1.Text = "文件类型或者文件大小超出１Ｍ或者文件类型不对");
                 return;
             }
  
@@ -1196,7 +1196,7 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
 
     public void dj_换机答题()
     {
-        int id = Convert.ToInt32(DetailsView1.DataKey["ID"]);
+        int id = Convert.ToInt32(DetailsView1.DataKey[0]);
         sql = "update cs_dj set 答卷ip=null where id=" + id;
         MyClass.runsql(sql, null);
         System.Threading.Thread.Sleep(500);
@@ -1206,7 +1206,7 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
     }
     public void dj_清除答卷()
     {
-        int id = Convert.ToInt32(DetailsView1.DataKey["ID"]);
+        int id = Convert.ToInt32(DetailsView1.DataKey[0]);
         sql = "update cs_dj set sjbm=null,stb=null,成绩=null,jjdate=null,答卷ip=null,交卷ip=null,答卷=null,判卷=null where id=" + id;
         MyClass.runsql(sql, null);
         System.Threading.Thread.Sleep(500);
@@ -1269,7 +1269,7 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
     }
     public void cs_考试进度(int jd)
     {
-        int id = Convert.ToInt32(DetailsView1.DataKey["ID"]);
+        int id = Convert.ToInt32(DetailsView1.DataKey[0]);
         sql = "update cs_cs set " + (jd == 3 ? "edate=now()," : (jd == 2 ? "bdate=now(),edate=null," : jd == 1 ? "bdate=null,edate=null," : "")) + "csjd=" + jd + " where id=" + id;
         MyClass.runsql(sql, null);
         System.Threading.Thread.Sleep(500);
@@ -1310,7 +1310,7 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
     }
     public void timer_启动定时(int ty)
     {
-        int id = Convert.ToInt32(DetailsView1.DataKey["ID"]);
+        int id = Convert.ToInt32(DetailsView1.DataKey[0]);
         sql = "update cs_timer set timerty=" + ty + " where id=" + id;
         MyClass.runsql(sql, null);
         System.Threading.Thread.Sleep(500);
