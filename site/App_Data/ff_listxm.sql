@@ -255,6 +255,7 @@ INSERT INTO ff_listxm (lb,fbm,bh,title,parameterty,parameterval,msgstr,showty) V
 (6,'203',1,'试卷编辑',3,'sj_试卷编辑',NULL,1),
 (6,'206',1,'题库选题',3,'st_题库选题',NULL,NULL),
 (6,'211',1,'考试报名',3,'student_考试报名',NULL,1),
+(6,'211',2,'导入照片',1,'var d=prompt(''照片所在的服务器文件夹（以/结尾）'',''upload/'');if(d)ajaxcmd(''ff_loadimg_''+d,'''');',NULL,NULL),
 (6,'212',1,'更改信息',3,'xy_更改信息',NULL,1),
 (6,'208',1,'换机答题',3,'dj_换机答题',NULL,1),
 (6,'208',2,'清除答卷',3,'dj_清除答卷',NULL,1),
@@ -262,6 +263,8 @@ INSERT INTO ff_listxm (lb,fbm,bh,title,parameterty,parameterval,msgstr,showty) V
 (6,'104',2,'停止定时',3,'timer_停止定时',NULL,1),
 (6,'101,102,103,104,105,201,202,203,204,205,206,207,208,211,212,301',21,'筛选',1,
  'location.href=''admin_find.aspx?smty=0&mlbm=''+/mlbm=(\w*)/.exec(location.search)[1];',NULL,NULL),
+(6,'101,102,103,104,105,201,202,203,204,205,206,207,208,211,212,301',21.5,'查找',1,
+ 'var x=new XMLHttpRequest();x.open(''POST'',ff_url(''putparameter''),false);x.setRequestHeader(''Content-Type'',''application/x-www-form-urlencoded'');x.send(new URLSearchParams(new FormData(ff_form())).toString());var m=top.document.getElementById(''msg_iframe'');m.style.visibility=''visible'';m.style.height=''300px'';m.src=''admin/admin_find.aspx?smty=1&mlbm=''+/mlbm=(\w*)/.exec(location.search)[1];',NULL,NULL),
 (6,'101,102,103,104,105,201,202,203,204,205,206,207,208,211,212,301',22,'导出',2,'GridView1_Savedate','确定导出吗',NULL),
 (6,'101,102,103,104,105,201,202,203,204,205,206,207,208,211,212',23,'模板',2,'GridView1_Outmb','确定导出模板吗',NULL);
 

@@ -9,7 +9,7 @@
 <asp:DetailsView ID="DetailsView1" runat="server" AutoGenerateRows="false" DefaultMode="Edit" Width="100%">
 </asp:DetailsView>
 <asp:Button ID="Btn_ok" runat="server" Text="确　定" OnCommand="cmd_ok" />
-<input type="button" value="返　回" onclick="history.back()" />
+<input type="button" value="返　回" onclick="if (window.frameElement && window.frameElement.id == 'msg_iframe') window.frameElement.style.visibility = 'hidden'; else history.back();" />
 </form>
 </body>
 </html>

@@ -13,7 +13,11 @@
 <div><%= upfolder %>　<asp:Label ID="Label1" runat="server" />
 <asp:Button ID="btn_del" runat="server" Text="删除所选" OnCommand="GridView1_MassDelete" OnClientClick="return confirm('确定删除所选文件吗')" />
 <asp:Button ID="excmd" runat="server" Text="excmd" OnCommand="excommand" style="display:none" />
-<a href="imgup.aspx?upfolder=<%= upfolder %>">上传文件</a></div>
+<a href="imgup.aspx?upfolder=<%= upfolder %>">上传文件</a>
+<%-- find (findwhr ty-5: with ~ for quotes): 查找 marks the first file found, 筛选 (findty=1) lists only those found --%>
+　文件名 <input type="text" id="findname" size="12" />
+<input type="button" value="查找" onclick="location.href='imgemanage.aspx?upfolder=<%= upfolder %>&findwhr='+encodeURIComponent('ty-5:imgname like ~%'+document.getElementById('findname').value+'%~');" />
+<input type="button" value="筛选" onclick="location.href='imgemanage.aspx?upfolder=<%= upfolder %>&findty=1&findwhr='+encodeURIComponent('ty-5:imgname like ~%'+document.getElementById('findname').value+'%~');" /></div>
 <asp:GridView ID="GridView1" runat="server" DataKeyNames="imgname" AutoGenerateColumns="false" AllowPaging="true" PageSize="15" AllowSorting="true"
     Width="100%" OnRowCommand="GridView1_RowCommand" OnSelectedIndexChanging="GridView1_SelectedIndexChanging"
     OnPageIndexChanging="GridView1_PageIndexChanging" OnPageIndexChanged="GridView1_PageIndexChanged" OnSorting="GridView1_Sorting"

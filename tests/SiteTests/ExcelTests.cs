@@ -54,6 +54,13 @@ public class ExcelTests : IDisposable
         IRow r = sh.GetRow(row - 1) ?? sh.CreateRow(row - 1);
         for (int c = 0; c < cells.Length; c++)
             if (cells[c] is double d) r.CreateCell(c).SetCellValue(d);
+            else if (cells[c] is DateTime t)
+            {
+                ICell cell = r.CreateCell(c);
+                cell.SetCellValue(t);
+                cell.CellStyle = sh.Workbook.CreateCellStyle();
+                cell.CellStyle.DataFormat = sh.Workbook.CreateDataFormat().GetFormat("yyyy-mm-dd hh:mm");
+            }
             else if (cells[c] != null) r.CreateCell(c).SetCellValue((string)cells[c]);
     }
 
@@ -132,6 +139,7 @@ public class ExcelTests : IDisposable
         Fill(wb.GetSheet("cs_student"), 4, 3.0, " T5L1", name, null, "pw1");
         Fill(wb.GetSheet("cs_student"), 5, 3.0, "t5l2", "乙", "单位乙", "md5_ABC");
         Fill(wb.GetSheet("cs_px"), 4, "95L", "培训" + name);
+        Fill(wb.GetSheet("cs_cs"), 4, "95L01", "考试" + name, null, null, null, null, null, null, null, new DateTime(2025, 3, 4, 8, 30, 0));
         Fill(wb.GetSheet("cs_stjg"), 4, "95L", 1.0, "1:2", "是");
         Fill(wb.GetSheet("cs_stjg"), 5, "95L", 2.0, null, "否");
         return wb;
@@ -149,6 +157,7 @@ public class ExcelTests : IDisposable
         // usersfh lowercased without spaces, UserPass hashed unless it is one, 是/否 → true/false
         Assert.Equal($"t5l1\t甲\t{LoginTests.Md5("pw1")}\nt5l2\t乙\tmd5_ABC", Site.Sql("select usersfh,username,userpass from cs_student where usersfh like 't5%' order by usersfh"));
         Assert.Equal("培训甲", Site.Sql("select pxname from cs_px where bm='95L'"));
+        Assert.Equal("考试甲\t2025-03-04 08:30:00", Site.Sql("select csname,bdate from cs_cs where bm='95L01'"));
         Assert.Equal("1\t1:2\t1\n2\tNULL\t0", Site.Sql("select bh,stjg,yn from cs_stjg where bm='95L' order by bh"));
         Assert.Equal("0", Site.Sql("select count(*) from cs_stjg where bm='95L' and xh is null"));
     }
@@ -170,7 +179,7 @@ public class ExcelTests : IDisposable
     }
 
     [Fact]
-    public void LoaddateUpdatesUsersThatExistInsertsTheRestAndReadsYesNo()
+    public void LoaddateUpdatesUsersThatExistInsertsTheRestAndReadsYesNoAndDates()
     {
         LoginTests.AddStudent("t5d1", "old");
         var wb = Fetch(Ajax("admin/admin_main.aspx?mlbm=211", "GridView1_Outmb"));
@@ -179,6 +188,12 @@ public class ExcelTests : IDisposable
         Assert.Contains("共插入1条记录,更新1条记录", Upload("admin/admin_main.aspx?mlbm=211", "FileUpload1", "a.xls", Bytes(wb), "GridView1_Loaddate"));
         Assert.Equal($"t5d1\t改名\t新单位\t{LoginTests.Md5("new")}\nt5d2\t新人\tNULL\tmd5_ABC",
             Site.Sql("select usersfh,username,gzdw,userpass from cs_student where usersfh like 't5%' order by usersfh"));
+
+        wb = Fetch(Ajax("admin/admin_main.aspx?mlbm=202", "GridView1_Outmb"));
+        Fill(wb.GetSheetAt(0), 4, "95D01", "日期格", null, null, null, null, null, null, null, new DateTime(2025, 3, 4, 8, 30, 0));
+        Fill(wb.GetSheetAt(0), 5, "95D02", "文本日期", null, null, null, null, null, null, null, "2025-03-05 09:00");
+        Assert.Contains("共插入2条记录", Upload("admin/admin_main.aspx?mlbm=202", "FileUpload1", "c.xls", Bytes(wb), "GridView1_Loaddate"));
+        Assert.Equal("95D01\t2025-03-04 08:30:00\n95D02\t2025-03-05 09:00:00", Site.Sql("select bm,bdate from cs_cs where bm like '95D%' order by bm"));
 
         wb = Fetch(Ajax("admin/admin_main.aspx?mlbm=205", "GridView1_Outmb"));
         Assert.Equal("cs_stjg", wb.GetSheetName(0));
@@ -251,6 +266,7 @@ public class ExcelTests : IDisposable
         finally
         {
             Site.SysSql("update ff_listxm set xlsmb=NULL where xlsmb='t5mb.xls'");
+            File.Delete(Site.Run + "/site/images/xls/t5mb.xls");
         }
     }
 }

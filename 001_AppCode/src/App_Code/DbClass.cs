@@ -1339,7 +1339,7 @@ public class DbClass : System.Web.UI.Page
 
         //此地方一定要是appSetting.Settings.Add(key,value);而不能是config.AppSettings.Settings.Add(key,value);
         appSetting.Settings.Add(keyname, value);
-        config.Save();
+        config.Save(ConfigurationSaveMode.Minimal);
     }
 
     //该函数用于保存日志
@@ -1656,7 +1656,7 @@ public class DbClass : System.Web.UI.Page
                             if (wRange.get_Value(Type.Missing) != null)
                             {
                                 vv = wRange.get_Value(Type.Missing).ToString().Replace(" ", "");
-                                dr3[uu] = (uu == "usersfh" ? vv.ToLower() : (uu == "UserPass" && ((vv + "    ").Substring(0, 4)) != "md5_" ? getmd5(vv) : (dd == "Boolean" && vv == "是" ? (object)true : (dd == "Boolean" && vv == "否" ? (object)false : (dd == "String" ? vv : wRange.get_Value(Type.Missing))))));
+                                dr3[uu] = (uu == "usersfh" ? vv.ToLower() : (uu == "UserPass" && ((vv + "    ").Substring(0, 4)) != "md5_" ? getmd5(vv) : (dd == "Boolean" && vv == "是" ? (object)true : (dd == "Boolean" && vv == "否" ? (object)false : (dd == "String" ? vv : dd == "MySqlDateTime" ? new MySqlDateTime(Convert.ToDateTime(wRange.get_Value(Type.Missing))) : wRange.get_Value(Type.Missing))))));
                             }
                         }
                     }

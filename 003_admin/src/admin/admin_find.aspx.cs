@@ -195,13 +195,13 @@ public partial class admin_find : System.Web.UI.Page
         {
             xm = dtr["TWORD"].ToString();
             datatype = System.Convert.ToInt16(dtr["datatype"]);
-            if (datatype == 0x07)
+            if (datatype == 0x0B)
             {
                 dvxm = "DetailsView1$" + xm;
                 str = System.Convert.ToString(Request[dvxm]) + "";
                 if (str != "")
                 {
-                    whr += "and " + xm + "=" + (str == "1" ? "true" : "false");
+                    whr += (whr != "" ? " and " : "") + xm + "=" + (str == "1" ? "true" : "false");
                 }
 
             }

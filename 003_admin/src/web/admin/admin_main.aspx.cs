@@ -983,7 +983,7 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
                     {
                         stt = ((currcell.get_Value(System.Reflection.Missing.Value)) + "").Replace(" ", "");
                         fdtr[mn] = mn == "usersfh" ? stt.ToLower() : mn == "UserPass" && (stt + "    ").Substring(0, 4) != "md5_" ? MyClass.getmd5(stt) :
-                              tempsave == "Boolean" && stt == "是" ? true : tempsave == "Boolean" && stt == "否" ? false  : tempsave == "String" ? stt : (currcell.get_Value(System.Reflection.Missing.Value));
+                              tempsave == "Boolean" && stt == "是" ? true : tempsave == "Boolean" && stt == "否" ? false  : tempsave == "String" ? stt : tempsave == "MySqlDateTime" ? new MySqlDateTime(Convert.ToDateTime(currcell.get_Value(System.Reflection.Missing.Value))) : (currcell.get_Value(System.Reflection.Missing.Value));
                     };
                 }
             }
