@@ -39,6 +39,8 @@ INSERT INTO ff_listxm (lb,bh,bm,tword,title,datatype,purview,slt,orderby) VALUES
 INSERT INTO ff_listxm (lb,bh,bm,tword,title,purview,showty,orderby,parameterty,parameterval,slt,MySqlslt) VALUES
 (2,21,'301','cs_xy','成绩查询','000001002006',2,'csbm,xyfz,xyxh',4,'admin_main.aspx?Headertype=0',NULL,NULL),
 (2,22,'004','ff_cj','考场监控',NULL,2,'xyfz,xyxh,xh,id',NULL,NULL,NULL,NULL),
+(2,30,'702','cs_px','培训项目',NULL,NULL,NULL,NULL,'admin_tree.aspx?treemode=3&treesource=1',
+ 'Select pxname,bm FROM cs_px order by bm','Select pxname,bm FROM cs_px order by bm'),
 (2,31,'701','cs_sj','试卷',NULL,NULL,NULL,NULL,'admin_tree.aspx?treemode=4&treesource=2',
  'Select sjname,bm FROM cs_sj order by bm','Select sjname,bm FROM cs_sj order by bm'),
 (2,32,'703','cs_cs','培训/考试项目',NULL,NULL,NULL,NULL,'admin_tree.aspx?treemode=4&treesource=2',
@@ -47,6 +49,12 @@ INSERT INTO ff_listxm (lb,bh,bm,tword,title,purview,showty,orderby,parameterty,p
 (2,33,'704','cs_cs','考试项目',NULL,NULL,NULL,NULL,'admin_tree.aspx?treemode=3&treesource=2',
  'Select pxname,cs_px.bm as pxbm,csname,cs_cs.bm as csbm FROM cs_px INNER JOIN cs_cs on cs_cs.bm like cs_px.bm+''%''',
  'Select pxname,cs_px.bm as pxbm,csname,cs_cs.bm as csbm FROM cs_px STRAIGHT_JOIN cs_cs on cs_cs.bm like CONCAT(cs_px.bm,''%'')');
+
+-- 学员报名 shows the training tree 702 above its grid (parameterty 9: admin_tree with inputtype=1 sets the
+-- filter instr(csbm,'<node>')=1 and reloads the page; trainings are added and deleted there, bm 3 characters a level)
+UPDATE ff_listxm SET parameterty=9, parameterval='702' WHERE lb=2 AND bm='212';
+-- 系统设置 has one row: details only (showty 1)
+UPDATE ff_listxm SET showty=1 WHERE lb=2 AND bm='101';
 
 -- fields (lb=3): fbm = page code, bh = order; datatype 3 int, 5 double, 7 datetime, 11 bit, 128 image, 130 text
 -- (maxlen 0 = long text); listxm grid, fxm details/export/find, upxm editable, loadxm Excel template/import;

@@ -66,30 +66,34 @@ public class LoginTests
     }
 
     [Fact]
-    public void TrialCountsFromTheFirstLoginAndExpires()
+    public void TrialCountsFromTheFirstLogin()
     {
         var site = new Site();
         site.Login("admin", "admin", 1);
         int today = (DateTime.Now - DateTime.Parse("1999-12-31")).Days;
         string[] trial = Site.SysSql("select dfvalue from ff_listxm where purview='000'").Split(',');
         Assert.True(today - int.Parse(trial[0]) < 60 && trial[1] == (today - int.Parse(trial[0])).ToString(), string.Join(",", trial));
-        Assert.Contains("GridView1", site.Get("admin/admin_main.aspx?mlbm=202"));
+        Assert.Contains("id=\"GridView1\"", site.Get("admin/admin_main.aspx?mlbm=202"));
+    }
 
-        string config = File.ReadAllText(Site.Run + "/site/Web.config");
-        string dfvalue = string.Join(",", trial);
+    // An expired trial is kept by its checksum in Web.config: it is tried on a copy of its own (run/start 8091).
+    [Fact]
+    public void ExpiredTrialShowsNoTable()
+    {
+        string top = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(top, "ffzxdata.csproj"))) top = Path.GetDirectoryName(top.TrimEnd('/'));
+        Assert.Equal("", Site.Shell("bash", $"-c \"bash {top}/run/start 8091 >/dev/null\""));
         try
         {
-            Site.SysSql($"update ff_listxm set dfvalue='{today - 70},70' where purview='000'");
-            var late = new Site();
+            int today = (DateTime.Now - DateTime.Parse("1999-12-31")).Days;
+            Site.Shell("sqlite3", $"{top}/.run/8091/site/App_Data/ffsys.mdb \"update ff_listxm set dfvalue='{today - 70},70' where purview='000'\"");
+            var late = new Site("http://127.0.0.1:8091/");
             late.Login("admin", "admin", 1);
             late.Login("admin", "admin", 1);
-            Assert.DoesNotContain("GridView1", late.Get("admin/admin_main.aspx?mlbm=202"));
+            Assert.Contains("mainiframe", late.Get("index.aspx"));
+            Assert.DoesNotContain("id=\"GridView1\"", late.Get("admin/admin_main.aspx?mlbm=202"));
         }
-        finally
-        {
-            Site.SysSql($"update ff_listxm set dfvalue='{dfvalue}' where purview='000'");
-            File.WriteAllText(Site.Run + "/site/Web.config", config);
-        }
+        finally { Site.Shell("bash", $"{top}/run/stop 8091"); }
     }
 
     [Fact]

@@ -12,9 +12,9 @@ public class Site
     public static readonly string Run = Environment.GetEnvironmentVariable("FFZX_RUN") ?? "";
     public readonly HttpClient Http;
 
-    public Site()
+    public Site(string url = null)
     {
-        Http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = true }) { BaseAddress = new Uri(Url), Timeout = TimeSpan.FromMinutes(5) };
+        Http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = true }) { BaseAddress = new Uri(url ?? Url), Timeout = TimeSpan.FromMinutes(5) };
     }
 
     public string Get(string path) => Http.GetStringAsync(path).Result;
@@ -50,7 +50,7 @@ public class Site
 
     public static string SysSql(string sql) => Shell("sqlite3", $"{Run}/site/App_Data/ffsys.mdb \"{sql.Replace("\"", "\\\"")}\"");
 
-    static string Shell(string file, string args)
+    public static string Shell(string file, string args)
     {
         var p = Process.Start(new ProcessStartInfo(file, args) { RedirectStandardOutput = true, RedirectStandardError = true });
         string o = p.StandardOutput.ReadToEnd(), e = p.StandardError.ReadToEnd();

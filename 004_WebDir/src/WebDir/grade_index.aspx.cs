@@ -16,7 +16,7 @@ public partial class grade_index : System.Web.UI.Page
         if (Session["usersfh"] + "" == "")
         {
 
-            Response.Write("<script>window.top.location='..\\index.aspx';</" + "script>");
+            Response.Write("<script>window.top.location='../index.aspx';</" + "script>");
         }
 
     }
