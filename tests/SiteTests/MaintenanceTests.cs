@@ -39,6 +39,8 @@ public class MaintenanceTests
         return o.Trim();
     }
 
+    static string Log() => File.Exists(Site.Run + "/site/log.txt") ? File.ReadAllText(Site.Run + "/site/log.txt") : "";
+
     static string WaitFor(Func<string> read, Func<string, bool> done, int seconds, List<string> seen = null)
     {
         string s = read();
@@ -54,7 +56,7 @@ public class MaintenanceTests
     [Fact]
     public void DatacopyBacksUpTheDatabaseAndRotatesDay01ToDay02()
     {
-        string keep = Site.Sql("select concat(copypath,'|',copydate) from cs_system where id=1");
+        string keep = Site.Sql("select concat(ifnull(copypath,''),'|',ifnull(copydate,'')) from cs_system where id=1");
         try
         {
             if (Directory.Exists(Bak)) Directory.Delete(Bak, true);
@@ -66,6 +68,7 @@ public class MaintenanceTests
 
             Site.Sql("insert into cs_px (bm,pxname) values ('B02','备份二')");
             Assert.Equal("已完成", Ajax("ff_datacopy"));
+            Assert.True(File.Exists(Bak + "ffbak(day02).mdb"));
             Assert.Equal("B01", Lite(Bak + "ffbak(day02).mdb", "select group_concat(bm) from cs_px where bm like 'B0%'"));
             Assert.Equal("B01,B02", Lite(Bak + "ffbak(day01).mdb", "select group_concat(bm) from cs_px where bm like 'B0%'"));
 
@@ -87,17 +90,26 @@ public class MaintenanceTests
     [Fact]
     public void ToOleDbCopiesEveryTableWithItsRowsAndTypes()
     {
-        File.Delete(AppData + "ffzxdata_mysql.mdb");
-        Assert.Equal("已完成", Ajax("ff_toOleDb"));
         string mdb = AppData + "ffzxdata_mysql.mdb";
-        var tables = Site.Sql("show tables").Split('\n');
-        Assert.Equal(tables, Lite(mdb, "select name from sqlite_master where type='table' and name not like 'sqlite%' order by name").Split('\n'));
-        foreach (var t in tables)
-            Assert.Equal(Site.Sql($"select count(*) from {t}"), Lite(mdb, $"select count(*) from {t}"));
-        Assert.Equal(Site.Sql("select usersfh,userpass from cs_admin order by id"), Lite(mdb, "select usersfh,userpass from cs_admin order by id").Replace('|', '\t'));
-        Assert.Equal("integer int smalldatetime longtext bit image float", Lite(mdb, "select group_concat(lower(type),' ') from (select type from pragma_table_info('cs_cs') where name in ('id','xh','bdate') " +
-            "union all select type from pragma_table_info('cs_tk') where name in ('审核','题干','picture') union all select type from pragma_table_info('cs_dj') where name='成绩')"));
         File.Delete(mdb);
+        Site.Sql("insert into cs_dj (usersfh,csbm,whrdate,成绩,答卷) values ('o1','O01001','2026-01-02 08:30:00',87.5,'@/B1;2')");
+        try
+        {
+            Assert.Equal("已完成", Ajax("ff_toOleDb"));
+            var tables = Site.Sql("show tables").Split('\n');
+            Assert.Equal(tables, Lite(mdb, "select name from sqlite_master where type='table' and name not like 'sqlite%' order by name").Split('\n'));
+            foreach (var t in tables)
+                Assert.Equal(Site.Sql($"select count(*) from {t}"), Lite(mdb, $"select count(*) from {t}"));
+            Assert.Equal(Site.Sql("select usersfh,userpass from cs_admin order by id"), Lite(mdb, "select usersfh,userpass from cs_admin order by id").Replace('|', '\t'));
+            Assert.Equal("2026-01-02 08:30:00|87.5|@/B1;2", Lite(mdb, "select whrdate,成绩,答卷 from cs_dj where usersfh='o1'"));
+            Assert.Equal("integer int smalldatetime longtext bit image float", Lite(mdb, "select group_concat(lower(type),' ') from (select type from pragma_table_info('cs_cs') where name in ('id','xh','bdate') " +
+                "union all select type from pragma_table_info('cs_tk') where name in ('审核','题干','picture') union all select type from pragma_table_info('cs_dj') where name='成绩')"));
+        }
+        finally
+        {
+            Site.Sql("delete from cs_dj where usersfh='o1'");
+            File.Delete(mdb);
+        }
     }
 
     [Fact]
@@ -133,8 +145,9 @@ public class MaintenanceTests
     }
 
     [Fact]
-    public void SetconSwitchesToTheAccessFileWhereLoginTablesExamAndTimerRun()
+    public void SetconSwitchesToTheAccessFileWhereLoginTablesExamAndTimersRun()
     {
+        string log = Log();
         try
         {
             Assert.Equal("top:../index.aspx?Sub=Logout", Ajax("ff_setcon"));
@@ -145,7 +158,7 @@ public class MaintenanceTests
             Lite(Mdb, "insert into cs_px (bm,pxname) values ('A01','Access培训'); insert into cs_cs (bm,csname,csjd,csjbm,dsty) values ('A01001','Access考试',2,'A01S1',0),('A01002','定时考试',1,null,0);" +
                 "insert into cs_sj (bm,sjname,source,stbm,copyyn) values ('A01S1','试卷',0,'A01',0); insert into cs_tk (tx,题号,题干,选项,答案,审核,stbm) values (1,1,'一','甲/&乙','1',1,'A01'),(1,2,'二','甲/&乙','2',1,'A01');" +
                 $"insert into cs_xy (usersfh,username,csbm,xyfz,xyxh) values ('sa1','学员A','A01',0,1); insert into cs_student (usersf,usersfh,username,userpass) values (3,'sa1','学员A','{LoginTests.Md5("pw")}');" +
-                $"insert into cs_timer (xmbm,stdate,timerty) values ('A01002','{stdate}',1)");
+                $"insert into cs_timer (xmbm,stdate,timerty) values ('A01002','{stdate}',1),('A01''x','{stdate}',1)");   // the second cannot run its update
 
             var admin = new Site();
             Assert.Contains("mainiframe", admin.Login("admin", "admin", 1));
@@ -154,6 +167,8 @@ public class MaintenanceTests
             admin.PostBack("admin/admin_main.aspx?mlbm=201", new() { ["btn_add"] = "添加", ["DetailsView1$ctl01"] = "A02", ["DetailsView1$ctl02"] = "新增培训" }, page);
             Assert.Equal("新增培训", Lite(Mdb, "select pxname from cs_px where bm='A02'"));
             Assert.Equal("", Site.Sql("select pxname from cs_px where bm='A02'"));
+            Assert.Equal("已完成", Ajax("ff_datacopy"));   // under Access the backup is the file itself
+            Assert.Equal("新增培训", Lite(Bak + "ffbak(day01).mdb", "select pxname from cs_px where bm='A02'"));
 
             var stu = new Site();
             Assert.Contains("student/stu_djlist_index.aspx", stu.Login("sa1", "pw", 3));
@@ -166,8 +181,9 @@ public class MaintenanceTests
             Assert.Equal("2", stu.PostBack(url, new() { ["st0"] = "1", ["st1"] = "1", ["Ajaxsend"] = "4" }, exam));   // one of two right, 2 points each
             Assert.Equal("2.0|@/B1;1", Lite(Mdb, "select 成绩,答卷 from cs_dj where usersfh='sa1'"));
 
-            // the timers follow the switch: the armed row in the Access file starts its exam
+            // the timers follow the switch: the armed row in the Access file starts its exam; the failing one is written to log.txt
             Assert.Equal("2|3", WaitFor(() => Lite(Mdb, "select c.csjd,t.timerty from cs_cs c,cs_timer t where c.bm=t.xmbm"), s => s == "2|3", 35));
+            Assert.Matches("Error01\\s*$", WaitFor(Log, s => s != log && Regex.IsMatch(s, "Error01\\s*$"), 5));
         }
         finally
         {
@@ -205,9 +221,8 @@ public class MaintenanceTests
             Assert.Equal("已完成", Ajax("ff_setupxh"));
             Assert.Equal("50\t50\n70\t70", Site.Sql("select id,xh from cs_px where bm like 'S0%' order by id"));
 
-            Site.Sql("delete from cs_px where id<50");
             Assert.Equal("已完成", Ajax("ff_setupid"));
-            Assert.Equal("1,2\t0", Site.Sql("select group_concat(id order by id),sum(id<>xh) from cs_px"));   // numbered in stored order
+            Assert.Equal("1\t0", Site.Sql("select count(*)=max(id),sum(id<>xh) from cs_px"));   // 1..n in stored order
             Assert.Equal("90", Site.Sql("select xyid from cs_dj where usersfh='su'"));   // ids only: the sheet still names the old enrolment id
 
             Assert.Equal("已完成", Ajax("ff_setup"));   // ids, xh, then the sheets linked again
@@ -253,25 +268,6 @@ public class MaintenanceTests
         finally
         {
             Site.Sql("delete from cs_cs where bm='T01001'; delete from cs_timer where xmbm='T01001'");
-        }
-    }
-
-    [Fact]
-    public void TimerFailureIsWrittenToLogTxt()
-    {
-        string log = Site.Run + "/site/log.txt";
-        Func<string> read = () => File.Exists(log) ? File.ReadAllText(log) : "";
-        string before = read();
-        int n = Regex.Matches(before, "Error01").Count;
-        try
-        {
-            Site.Sql("insert into cs_timer (xmbm,stdate,period,timerty) values ('T02''x',now(),1,1)");   // its update cannot run
-            string after = WaitFor(read, s => Regex.Matches(s, "Error01").Count > n || (s.Length < before.Length && s.Contains("Error01")), 35);
-            Assert.Matches("Error01\\s*$", after);
-        }
-        finally
-        {
-            Site.Sql("delete from cs_timer where xmbm='T02''x'");
         }
     }
 }
