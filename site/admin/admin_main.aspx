@@ -4,6 +4,10 @@
 <head><meta charset="utf-8" /><title>数据维护</title>
 <script type="text/javascript" src="../js/ffzx.js"></script>
 </head>
+<script runat="server">
+// Mono's GridView raises PageIndexChanged only when it is bound through a DataSourceID: the new page is bound here
+protected void GridView1_Paging(object sender, GridViewPageEventArgs e) { GridView1_PageIndexChanging(sender, e); GridView1_PageIndexChanged(sender, e); }
+</script>
 <body>
 <form id="fmain" runat="server">
 <%-- smty goes back with the page: a header filter (myddl_<i>_<field>) stays on for the next post (select, save, page) --%>
@@ -53,7 +57,7 @@
 <asp:Button ID="btnLoaddate" runat="server" Text="导入" OnCommand="GridView1_Loaddate" OnClientClick="return ajaxcmd('GridView1_Loaddate','确定导入吗')" />
 <asp:GridView ID="GridView1" runat="server" DataKeyNames="id" AutoGenerateColumns="false" AllowPaging="true" PageSize="10" AllowSorting="true"
     Width="100%" OnRowCommand="GridView1_RowCommand" OnSelectedIndexChanging="GridView1_SelectedIndexChanging"
-    OnPageIndexChanging="GridView1_PageIndexChanging" OnPageIndexChanged="GridView1_PageIndexChanged" OnSorting="GridView1_Sorting"
+    OnPageIndexChanging="GridView1_Paging" OnSorting="GridView1_Sorting"
     OnRowCreated="GridView1_RowCreated" OnRowDataBound="GridView1_RowDataBound">
     <Columns>
         <asp:TemplateField ItemStyle-Width="30"><ItemTemplate><asp:CheckBox ID="ckb" runat="server" /></ItemTemplate></asp:TemplateField>

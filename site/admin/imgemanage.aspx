@@ -4,6 +4,10 @@
 <head><meta charset="utf-8" /><title>文件管理</title>
 <script type="text/javascript" src="../js/ffzx.js"></script>
 </head>
+<script runat="server">
+// Mono's GridView raises PageIndexChanged only when it is bound through a DataSourceID: the new page is bound here
+protected void GridView1_Paging(object sender, GridViewPageEventArgs e) { GridView1_PageIndexChanging(sender, e); GridView1_PageIndexChanged(sender, e); }
+</script>
 <body>
 <form id="fmain" runat="server">
 <input type="hidden" name="smty" id="smty" />
@@ -20,7 +24,7 @@
 <input type="button" value="筛选" onclick="location.href='imgemanage.aspx?upfolder=<%= upfolder %>&findty=1&findwhr='+encodeURIComponent('ty-5:imgname like ~%'+document.getElementById('findname').value+'%~');" /></div>
 <asp:GridView ID="GridView1" runat="server" DataKeyNames="imgname" AutoGenerateColumns="false" AllowPaging="true" PageSize="15" AllowSorting="true"
     Width="100%" OnRowCommand="GridView1_RowCommand" OnSelectedIndexChanging="GridView1_SelectedIndexChanging"
-    OnPageIndexChanging="GridView1_PageIndexChanging" OnPageIndexChanged="GridView1_PageIndexChanged" OnSorting="GridView1_Sorting"
+    OnPageIndexChanging="GridView1_Paging" OnSorting="GridView1_Sorting"
     OnRowCreated="GridView1_RowCreated" OnRowDataBound="GridView1_RowDataBound">
     <Columns>
         <asp:TemplateField ItemStyle-Width="30"><ItemTemplate><asp:CheckBox ID="ckb" runat="server" /></ItemTemplate></asp:TemplateField>

@@ -336,7 +336,7 @@ public class DbClass : System.Web.UI.Page
                     myty =dtr[i].GetType ().Name;  
                     stdtt = stdtt + sttb  + ",";
                     stdtz +=(dtr[i] == DBNull.Value || dtr[i].ToString ()=="")?"null":
-                            myty=="String"?"'" + dtr[i].ToString ().Replace("'", "''") + "'":
+                            myty=="String"?"'" + dtr[i].ToString ().Replace("'", "''").Replace("\\", contype == 1 ? "\\" : "\\\\") + "'":
                             (myty == "DateTime")?"CDate('" + dtr[i].ToString () + "')":(myty=="MySqlDateTime")?"str_to_date('"+dtr[i].ToString ()+"','%c/%e/%Y %T')":
                             dtr[i].ToString ();
                     stdtz +=  ",";
@@ -357,7 +357,7 @@ public class DbClass : System.Web.UI.Page
                     if (!(myty == "Byte[]" && dtr[i] != DBNull.Value))
                     {
                         stdtt = stdtt + sttb + "=";
-                        stdtt += (dtr[i] == DBNull.Value || dtr[i].ToString() == "") ? "null" : myty == "String" ? "'" + dtr[i].ToString().Replace("'", "''") + "'" : (myty == "DateTime") ? "CDate('" + dtr[i].ToString() + "')" : (myty == "MySqlDateTime") ? "str_to_date('" + dtr[i].ToString() + "','%c/%e/%Y %T')" : dtr[i].ToString();
+                        stdtt += (dtr[i] == DBNull.Value || dtr[i].ToString() == "") ? "null" : myty == "String" ? "'" + dtr[i].ToString().Replace("'", "''").Replace("\\", contype == 1 ? "\\" : "\\\\") + "'" : (myty == "DateTime") ? "CDate('" + dtr[i].ToString() + "')" : (myty == "MySqlDateTime") ? "str_to_date('" + dtr[i].ToString() + "','%c/%e/%Y %T')" : dtr[i].ToString();
                         stdtt += ",";
                     }
                 }

@@ -14,7 +14,7 @@ public partial class admin_index : System.Web.UI.Page
     {
         if (Convert.ToString(Session["usersfh"]) == "")
         {
-            Response.Write("<script>window.top.location='..\\index.aspx';</script>");
+            Response.Write("<script>window.top.location='../index.aspx';</script>");
             Response.End();
         }
         int adminty = Convert.ToInt16(Request["adminty"]);
