@@ -30,7 +30,7 @@ function ff_url(cmd) {
 
 // answer of an Ajaxsend request: top:<url> / url:<url> / text
 function ajaxback(str) {
-    str = str || "";
+    str = (str || "").replace(/<script[\s\S]*?<\/script>/gi, "");  // progress calls written for ProgressBar.aspx
     if (str.substring(0, 4) == "top:") {
         top.location.href = str.substring(4).replace(/\\/g, "/");
     }
