@@ -80,13 +80,12 @@ public class LoginTests
     [Fact]
     public void ExpiredTrialShowsNoTable()
     {
-        string top = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(top, "ffzxdata.csproj"))) top = Path.GetDirectoryName(top.TrimEnd('/'));
+        string top = Site.Top();
         Assert.Equal("", Site.Shell("bash", $"-c \"bash {top}/run/start 8091 >/dev/null\""));
         try
         {
             int today = (DateTime.Now - DateTime.Parse("1999-12-31")).Days;
-            Site.Shell("sqlite3", $"{top}/.run/8091/site/App_Data/ffsys.mdb \"update ff_listxm set dfvalue='{today - 70},70' where purview='000'\"");
+            Site.Lite($"{top}/.run/8091/site/App_Data/ffsys.mdb", $"update ff_listxm set dfvalue='{today - 70},70' where purview='000'");
             var late = new Site("http://127.0.0.1:8091/");
             late.Login("admin", "admin", 1);
             late.Login("admin", "admin", 1);

@@ -26,19 +26,6 @@ public class MaintenanceTests
         Assert.Equal(2, Contype());
     }
 
-    // an .mdb file here is an SQLite file: read it as the Jet stand-in stores it
-    static string Lite(string file, string sql)
-    {
-        var psi = new ProcessStartInfo("sqlite3") { RedirectStandardOutput = true, RedirectStandardError = true };
-        psi.ArgumentList.Add(file);
-        psi.ArgumentList.Add(sql);
-        var p = Process.Start(psi);
-        string o = p.StandardOutput.ReadToEnd(), e = p.StandardError.ReadToEnd();
-        p.WaitForExit();
-        if (p.ExitCode != 0) throw new Exception("sqlite3: " + e);
-        return o.Trim();
-    }
-
     static string Log() => File.Exists(Site.Run + "/site/log.txt") ? File.ReadAllText(Site.Run + "/site/log.txt") : "";
 
     static string WaitFor(Func<string> read, Func<string, bool> done, int seconds, List<string> seen = null)
@@ -62,15 +49,15 @@ public class MaintenanceTests
             if (Directory.Exists(Bak)) Directory.Delete(Bak, true);
             Site.Sql("update cs_system set copypath='[默认]'; insert into cs_px (bm,pxname) values ('B01','备份一')");
             Assert.Equal("已完成", Ajax("ff_datacopy"));
-            Assert.Equal("B01", Lite(Bak + "ffbak(day01).mdb", "select bm from cs_px where bm like 'B0%'"));
+            Assert.Equal("B01", Site.Lite(Bak + "ffbak(day01).mdb", "select bm from cs_px where bm like 'B0%'"));
             Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), Site.Sql("select copydate from cs_system where id=1"));
             Assert.False(File.Exists(AppData + "ffzxdata_mysql.mdb"));   // the MySqltoOleDb copy is removed once backed up
 
             Site.Sql("insert into cs_px (bm,pxname) values ('B02','备份二')");
             Assert.Equal("已完成", Ajax("ff_datacopy"));
             Assert.True(File.Exists(Bak + "ffbak(day02).mdb"));
-            Assert.Equal("B01", Lite(Bak + "ffbak(day02).mdb", "select group_concat(bm) from cs_px where bm like 'B0%'"));
-            Assert.Equal("B01,B02", Lite(Bak + "ffbak(day01).mdb", "select group_concat(bm) from cs_px where bm like 'B0%'"));
+            Assert.Equal("B01", Site.Lite(Bak + "ffbak(day02).mdb", "select group_concat(bm) from cs_px where bm like 'B0%'"));
+            Assert.Equal("B01,B02", Site.Lite(Bak + "ffbak(day01).mdb", "select group_concat(bm) from cs_px where bm like 'B0%'"));
 
             // the backup is an Access database: restored as App_Data\ffzxdata.mdb, the site reads it through the Jet stand-in
             File.Copy(Bak + "ffbak(day01).mdb", Mdb, true);
@@ -97,12 +84,12 @@ public class MaintenanceTests
         {
             Assert.Equal("已完成", Ajax("ff_toOleDb"));
             var tables = Site.Sql("show tables").Split('\n');
-            Assert.Equal(tables, Lite(mdb, "select name from sqlite_master where type='table' and name not like 'sqlite%' order by name").Split('\n'));
+            Assert.Equal(tables, Site.Lite(mdb, "select name from sqlite_master where type='table' and name not like 'sqlite%' order by name").Split('\n'));
             foreach (var t in tables)
-                Assert.Equal(Site.Sql($"select count(*) from {t}"), Lite(mdb, $"select count(*) from {t}"));
-            Assert.Equal(Site.Sql("select usersfh,userpass from cs_admin order by id"), Lite(mdb, "select usersfh,userpass from cs_admin order by id").Replace('|', '\t'));
-            Assert.Equal("2026-01-02 08:30:00|87.5|@/B1;2", Lite(mdb, "select whrdate,成绩,答卷 from cs_dj where usersfh='o1'"));
-            Assert.Equal("integer int smalldatetime longtext bit image float", Lite(mdb, "select group_concat(lower(type),' ') from (select type from pragma_table_info('cs_cs') where name in ('id','xh','bdate') " +
+                Assert.Equal(Site.Sql($"select count(*) from {t}"), Site.Lite(mdb, $"select count(*) from {t}"));
+            Assert.Equal(Site.Sql("select usersfh,userpass from cs_admin order by id"), Site.Lite(mdb, "select usersfh,userpass from cs_admin order by id").Replace('|', '\t'));
+            Assert.Equal("2026-01-02 08:30:00|87.5|@/B1;2", Site.Lite(mdb, "select whrdate,成绩,答卷 from cs_dj where usersfh='o1'"));
+            Assert.Equal("integer int smalldatetime longtext bit image float", Site.Lite(mdb, "select group_concat(lower(type),' ') from (select type from pragma_table_info('cs_cs') where name in ('id','xh','bdate') " +
                 "union all select type from pragma_table_info('cs_tk') where name in ('审核','题干','picture') union all select type from pragma_table_info('cs_dj') where name='成绩')"));
         }
         finally
@@ -153,9 +140,9 @@ public class MaintenanceTests
             Assert.Equal("top:../index.aspx?Sub=Logout", Ajax("ff_setcon"));
             Assert.Equal(1, Contype());
             Assert.Equal("已完成", Ajax("ff_initialize"));   // App_Data\ffzxdata.mdb through ADOX and the Jet stand-in
-            Assert.Equal("admin\nteacher", Lite(Mdb, "select usersfh from cs_admin order by id"));
+            Assert.Equal("admin\nteacher", Site.Lite(Mdb, "select usersfh from cs_admin order by id"));
             string stdate = DateTime.Now.AddMinutes(-1).ToString("yyyy-MM-dd HH:mm:ss");
-            Lite(Mdb, "insert into cs_px (bm,pxname) values ('A01','Access培训'); insert into cs_cs (bm,csname,csjd,csjbm,dsty) values ('A01001','Access考试',2,'A01S1',0),('A01002','定时考试',1,null,0);" +
+            Site.Lite(Mdb, "insert into cs_px (bm,pxname) values ('A01','Access培训'); insert into cs_cs (bm,csname,csjd,csjbm,dsty) values ('A01001','Access考试',2,'A01S1',0),('A01002','定时考试',1,null,0);" +
                 "insert into cs_sj (bm,sjname,source,stbm,copyyn) values ('A01S1','试卷',0,'A01',0); insert into cs_tk (tx,题号,题干,选项,答案,审核,stbm) values (1,1,'一','甲/&乙','1',1,'A01'),(1,2,'二','甲/&乙','2',1,'A01');" +
                 $"insert into cs_xy (usersfh,username,csbm,xyfz,xyxh) values ('sa1','学员A','A01',0,1); insert into cs_student (usersf,usersfh,username,userpass) values (3,'sa1','学员A','{LoginTests.Md5("pw")}');" +
                 $"insert into cs_timer (xmbm,stdate,timerty) values ('A01002','{stdate}',1),('A01''x','{stdate}',1)");   // the second cannot run its update
@@ -165,24 +152,24 @@ public class MaintenanceTests
             Assert.Contains("ff_toMySql", admin.Get("admin/admin_left.aspx?adminty=1"));
             string page = admin.PostBack("admin/admin_main.aspx?mlbm=201", new() { ["btn_new"] = "新增" });
             admin.PostBack("admin/admin_main.aspx?mlbm=201", new() { ["btn_add"] = "添加", ["DetailsView1$ctl01"] = "A02", ["DetailsView1$ctl02"] = "新增培训" }, page);
-            Assert.Equal("新增培训", Lite(Mdb, "select pxname from cs_px where bm='A02'"));
+            Assert.Equal("新增培训", Site.Lite(Mdb, "select pxname from cs_px where bm='A02'"));
             Assert.Equal("", Site.Sql("select pxname from cs_px where bm='A02'"));
             Assert.Equal("已完成", Ajax("ff_datacopy"));   // under Access the backup is the file itself
-            Assert.Equal("新增培训", Lite(Bak + "ffbak(day01).mdb", "select pxname from cs_px where bm='A02'"));
+            Assert.Equal("新增培训", Site.Lite(Bak + "ffbak(day01).mdb", "select pxname from cs_px where bm='A02'"));
 
             var stu = new Site();
             Assert.Contains("student/stu_djlist_index.aspx", stu.Login("sa1", "pw", 3));
             Assert.Contains("Access考试", stu.Get("student/stu_djlist_main.aspx?dttype=0"));
-            string q = "?xyid=" + Lite(Mdb, "select id from cs_xy where usersfh='sa1'") + "&djid={0}&csbm=A01001&pxbm=&xyfz=0&xyxh=1&dttype=0&djkty=0";
+            string q = "?xyid=" + Site.Lite(Mdb, "select id from cs_xy where usersfh='sa1'") + "&djid={0}&csbm=A01001&pxbm=&xyfz=0&xyxh=1&dttype=0&djkty=0";
             stu.Get("student/stu_dj_index.aspx" + string.Format(q, 0));
-            string url = "student/stu_dj_main.aspx" + string.Format(q, Lite(Mdb, "select id from cs_dj where usersfh='sa1'"));
+            string url = "student/stu_dj_main.aspx" + string.Format(q, Site.Lite(Mdb, "select id from cs_dj where usersfh='sa1'"));
             string exam = stu.Get(url);
             Assert.Contains("name=\"stjg\" id=\"stjg\" value=\"2/1_2\"", exam);
             Assert.Equal("2", stu.PostBack(url, new() { ["st0"] = "1", ["st1"] = "1", ["Ajaxsend"] = "4" }, exam));   // one of two right, 2 points each
-            Assert.Equal("2.0|@/B1;1", Lite(Mdb, "select 成绩,答卷 from cs_dj where usersfh='sa1'"));
+            Assert.Equal("2.0|@/B1;1", Site.Lite(Mdb, "select 成绩,答卷 from cs_dj where usersfh='sa1'"));
 
             // the timers follow the switch: the armed row in the Access file starts its exam; the failing one is written to log.txt
-            Assert.Equal("2|3", WaitFor(() => Lite(Mdb, "select c.csjd,t.timerty from cs_cs c,cs_timer t where c.bm=t.xmbm"), s => s == "2|3", 35));
+            Assert.Equal("2|3", WaitFor(() => Site.Lite(Mdb, "select c.csjd,t.timerty from cs_cs c,cs_timer t where c.bm=t.xmbm"), s => s == "2|3", 35));
             Assert.Matches("Error01\\s*$", WaitFor(Log, s => s != log && Regex.IsMatch(s, "Error01\\s*$"), 5));
         }
         finally

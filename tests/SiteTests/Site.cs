@@ -48,7 +48,27 @@ public class Site
 
     public static string Sql(string sql, string db = "ffzxdata") => Shell("mariadb", $"-uroot -N -B {db} -e \"{sql.Replace("\"", "\\\"")}\"");
 
-    public static string SysSql(string sql) => Shell("sqlite3", $"{Run}/site/App_Data/ffsys.mdb \"{sql.Replace("\"", "\\\"")}\"");
+    public static string SysSql(string sql) => Lite(Run + "/site/App_Data/ffsys.mdb", sql);
+
+    // the repository's root, where run/start and site/ are
+    public static string Top()
+    {
+        string top = AppContext.BaseDirectory;
+        while (!System.IO.File.Exists(System.IO.Path.Combine(top, "ffzxdata.csproj"))) top = System.IO.Path.GetDirectoryName(top.TrimEnd('/'));
+        return top;
+    }
+
+    // an .mdb file here is an SQLite file: read and write it as the Jet stand-in stores it
+    public static string Lite(string file, string sql)
+    {
+        var psi = new ProcessStartInfo("sqlite3") { RedirectStandardOutput = true, RedirectStandardError = true };
+        foreach (var a in new[] { "-cmd", ".timeout 5000", file, sql }) psi.ArgumentList.Add(a);
+        var p = Process.Start(psi);
+        string o = p.StandardOutput.ReadToEnd(), e = p.StandardError.ReadToEnd();
+        p.WaitForExit();
+        if (p.ExitCode != 0) throw new Exception("sqlite3: " + e);
+        return o.Trim();
+    }
 
     public static string Shell(string file, string args)
     {

@@ -11,9 +11,7 @@ public class TimerProgramTests
     [Fact]
     public void BacksUpAndStartsAndEndsTheExam()
     {
-        string top = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(top, "ffzxdata.csproj"))) top = Path.GetDirectoryName(top.TrimEnd('/'));
-        string exe = Path.Combine(top, "site", "App_Data", "xlzdtimer.exe");
+        string exe = Path.Combine(Site.Top(), "site", "App_Data", "xlzdtimer.exe");
         string dir = Path.Combine(Path.GetTempPath(), "xlzdtimer_" + Guid.NewGuid().ToString("N"));
         string app = Path.Combine(dir, "App_Data"), bak = Path.Combine(dir, "ff_bak"), db = Path.Combine(app, "ffzxdata.mdb");
         Directory.CreateDirectory(app);
@@ -21,13 +19,13 @@ public class TimerProgramTests
         File.Copy(exe, Path.Combine(app, "xlzdtimer.exe"));
         File.Copy(exe + ".config", Path.Combine(app, "xlzdtimer.exe.config"));
         DateTime st = DateTime.Now.AddSeconds(12);   // the program needs a few seconds to start
-        Sql(db, "create table cs_system(id integer primary key autoincrement, xh int, bm varchar(50), bh int, copypath varchar(255), copydate varchar(20));"
+        Site.Lite(db, "create table cs_system(id integer primary key autoincrement, xh int, bm varchar(50), bh int, copypath varchar(255), copydate varchar(20));"
               + "insert into cs_system(copypath,copydate) values('" + bak + "','2000-01-01');"
               + "create table cs_timer(id integer primary key autoincrement, xh int, bm varchar(50), bh int, xmbm varchar(50), stdate smalldatetime, period int, timerty int, yn bit);"
               + "insert into cs_timer(xmbm,stdate,period,timerty,yn) values('0101','" + st.ToString("yyyy-MM-dd HH:mm:ss") + "',1,1,1),('0102','" + st.ToString("yyyy-MM-dd HH:mm:ss") + "',1,1,0);"
               + "create table cs_cs(id integer primary key autoincrement, xh int, bm varchar(50), bh int, csname varchar(50), csjd int, bdate smalldatetime, edate smalldatetime);"
               + "insert into cs_cs(bm,csname,csjd) values('0101','考试一',1),('0102','考试二',1);");
-        Sql(Path.Combine(app, "other.mdb"), "create table t(a int); insert into t values(1);");
+        Site.Lite(Path.Combine(app, "other.mdb"), "create table t(a int); insert into t values(1);");
         File.WriteAllText(Path.Combine(bak, "other(day01).mdb"), "yesterday");
 
         int n = 90;
@@ -39,19 +37,19 @@ public class TimerProgramTests
             mono = Start("mono", "xlzdtimer.exe", app, ":" + n);
 
             // the day's rotating backups of every .mdb in its folder, and the day recorded
-            Assert.True(Until(30, () => Sql(db, "select copydate from cs_system") == DateTime.Now.ToString("yyyy-MM-dd")));
+            Assert.True(Until(30, () => Site.Lite(db, "select copydate from cs_system") == DateTime.Now.ToString("yyyy-MM-dd")));
             Assert.True(File.Exists(Path.Combine(bak, "ffzxdata(day01).mdb")));
-            Assert.Equal("1", Sql(Path.Combine(bak, "other(day01).mdb"), "select a from t"));
+            Assert.Equal("1", Site.Lite(Path.Combine(bak, "other(day01).mdb"), "select a from t"));
             Assert.Equal("yesterday", File.ReadAllText(Path.Combine(bak, "other(day02).mdb")));
 
             // the allowed row starts its exam at stdate and ends it one minute (period) later; the other is left alone
-            Assert.True(Until(60, () => Sql(db, "select csjd from cs_cs where bm='0101'") == "2"));
-            string[] b = Sql(db, "select bdate,edate from cs_cs where bm='0101'").Split('|');
+            Assert.True(Until(60, () => Site.Lite(db, "select csjd from cs_cs where bm='0101'") == "2"));
+            string[] b = Site.Lite(db, "select bdate,edate from cs_cs where bm='0101'").Split('|');
             Assert.True(DateTime.Parse(b[0]) >= st.AddSeconds(-1) && b[1] == "");
-            Assert.True(Until(120, () => Sql(db, "select csjd from cs_cs where bm='0101'") == "3"));
-            string[] e = Sql(db, "select bdate,edate from cs_cs where bm='0101'").Split('|');
+            Assert.True(Until(120, () => Site.Lite(db, "select csjd from cs_cs where bm='0101'") == "3"));
+            string[] e = Site.Lite(db, "select bdate,edate from cs_cs where bm='0101'").Split('|');
             Assert.True(DateTime.Parse(e[0]) < st.AddSeconds(30) && DateTime.Parse(e[1]) >= st.AddSeconds(59));
-            Assert.Equal("1||", Sql(db, "select csjd,bdate,edate from cs_cs where bm='0102'"));
+            Assert.Equal("1||", Site.Lite(db, "select csjd,bdate,edate from cs_cs where bm='0102'"));
         }
         finally
         {
@@ -67,19 +65,6 @@ public class TimerProgramTests
         var psi = new ProcessStartInfo(file, args) { WorkingDirectory = cwd, UseShellExecute = false };
         if (display != null) { psi.Environment["DISPLAY"] = display; psi.Environment["MONO_IOMAP"] = "all"; }
         return Process.Start(psi);
-    }
-
-    static string Sql(string db, string sql)
-    {
-        var psi = new ProcessStartInfo("sqlite3", "-cmd \".timeout 5000\" \"" + db + "\"") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
-        using (Process p = Process.Start(psi))
-        {
-            p.StandardInput.Write(sql);
-            p.StandardInput.Close();
-            string s = p.StandardOutput.ReadToEnd();
-            p.WaitForExit();
-            return s.Trim();
-        }
     }
 
     static bool Until(int seconds, Func<bool> done)
