@@ -49,6 +49,8 @@ public class LoginTests
         Assert.Contains("student/stu_djlist_index.aspx", student.Login("s001", "pw1", 3));
         Assert.Contains("mainiframe1", student.Get("student/stu_djlist_index.aspx"));
         Assert.Contains("s001", Site.Sql("select usersfh from cs_online where overdate is null"));
+        new Site().Login("s001", "pw1", 3);   // a second login without 退出 closes the first one's row
+        Assert.Equal("1", Site.Sql("select count(*) from cs_online where usersfh='s001' and overdate is null"));
 
         student.Get("index.aspx?Sub=Logout");
         Assert.Contains("txt_usersfh", student.Get("index.aspx"));
