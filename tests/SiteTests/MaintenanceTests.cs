@@ -14,6 +14,9 @@ public class MaintenanceTests
     static readonly string AppData = Site.Run + "/site/App_Data/";
     static readonly string Mdb = AppData + "ffzxdata.mdb";
     static readonly string Bak = Site.Run + "/ff_bak/";
+    static readonly string Made = Site.Run + "/ffzxdata.mdb";   // the Access file run/start made, put back after each test that changes it
+
+    static MaintenanceTests() => File.Copy(Mdb, Made, true);
 
     static string Ajax(string cmd) => new Site().Get("admin/admin_left.aspx?Ajaxsend=" + cmd);
 
@@ -69,7 +72,7 @@ public class MaintenanceTests
         finally
         {
             BackToMySql();
-            File.Delete(Mdb);
+            File.Copy(Made, Mdb, true);
             Site.Sql($"delete from cs_px where bm like 'B0%'; update cs_system set copypath='{keep.Split('|')[0]}',copydate='{keep.Split('|')[1]}' where id=1");
         }
     }
@@ -125,7 +128,7 @@ public class MaintenanceTests
         finally
         {
             BackToMySql();
-            File.Delete(Mdb);
+            File.Copy(Made, Mdb, true);
             File.Delete(AppData + "ffzxdata_mysql.mdb");
             Site.Sql("delete from cs_tk where stbm='R01'; delete from cs_dj where usersfh='r1'");
         }
@@ -139,8 +142,7 @@ public class MaintenanceTests
         {
             Assert.Equal("top:../index.aspx?Sub=Logout", Ajax("ff_setcon"));
             Assert.Equal(1, Contype());
-            Assert.Equal("已完成", Ajax("ff_initialize"));   // App_Data\ffzxdata.mdb through ADOX and the Jet stand-in
-            Assert.Equal("admin\nteacher", Site.Lite(Mdb, "select usersfh from cs_admin order by id"));
+            Assert.Equal("admin\nteacher", Site.Lite(Mdb, "select usersfh from cs_admin order by id"));   // made by run/start through ADOX and the Jet stand-in
             string stdate = DateTime.Now.AddMinutes(-1).ToString("yyyy-MM-dd HH:mm:ss");
             Site.Lite(Mdb, "insert into cs_px (bm,pxname) values ('A01','Access培训'); insert into cs_cs (bm,csname,csjd,csjbm,dsty) values ('A01001','Access考试',2,'A01S1',0),('A01002','定时考试',1,null,0);" +
                 "insert into cs_sj (bm,sjname,source,stbm,copyyn) values ('A01S1','试卷',0,'A01',0); insert into cs_tk (tx,题号,题干,选项,答案,审核,stbm) values (1,1,'一','甲/&乙','1',1,'A01'),(1,2,'二','甲/&乙','2',1,'A01');" +
@@ -175,7 +177,7 @@ public class MaintenanceTests
         finally
         {
             BackToMySql();
-            File.Delete(Mdb);
+            File.Copy(Made, Mdb, true);
         }
         Assert.Contains("mainiframe", new Site().Login("admin", "admin", 1));
     }
