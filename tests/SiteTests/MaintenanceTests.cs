@@ -111,7 +111,8 @@ public class MaintenanceTests
             Site.Sql("insert into cs_tk (tx,题干,审核,难度,答案,picture,stbm) values (1,'往返题',1,3,'1',unhex('89504E470D0A1A0AFF00'),'R01'); insert into cs_dj (usersfh,csbm,whrdate,成绩) values ('r1','R01001','2026-01-02 08:30:00',87.5)");
             string cols = Site.Sql(colsql);
             const string rows = "select 题干,审核,难度,hex(picture) from cs_tk where stbm='R01' union all select usersfh,whrdate,成绩,csbm from cs_dj where usersfh='r1'";
-            string before = Site.Sql(rows), admins = Site.Sql("select id,usersf,usersfh,username,userpass,purview from cs_admin order by id");
+            const string adminrows = "select id,usersf,usersfh,username,userpass,purview from cs_admin order by id";
+            string before = Site.Sql(rows), admins = Site.Sql(adminrows);
 
             Assert.Equal("已完成", Ajax("ff_toOleDb"));
             File.Copy(AppData + "ffzxdata_mysql.mdb", Mdb, true);
@@ -121,7 +122,7 @@ public class MaintenanceTests
             Assert.Equal(2, Contype());
 
             Assert.Equal(before, Site.Sql(rows));
-            Assert.Equal(admins, Site.Sql("select id,usersf,usersfh,username,userpass,purview from cs_admin order by id"));
+            Assert.Equal(admins, Site.Sql(adminrows));
             Assert.Equal(cols, Site.Sql(colsql));
             Assert.Contains("mainiframe", new Site().Login("admin", "admin", 1));
         }
