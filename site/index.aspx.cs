@@ -12,7 +12,7 @@ public partial class index : System.Web.UI.Page
     {
         if (Request["Sub"] == "Logout")
         {
-            if (Session["usersfh"] + "" != "") MyClass.runsql("update cs_online set overdate=now() where overdate is null and usersfh='" + Session["usersfh"].ToString().Replace("'", "''") + "'");
+            if (Session["usersfh"] + "" != "") MyClass.runsql("update cs_online set overdate=now() where overdate is null and usersfh=@p0", null, Session["usersfh"].ToString());
             Session.Abandon();
             Response.Redirect("index.aspx");
         }
@@ -25,8 +25,8 @@ public partial class index : System.Web.UI.Page
         if (txt_usersfh.Text.Trim() == "" || txt_userpass.Text == "") { lblerror.Text = "请输入用户名和密码！"; return; }
         if (!MyClass.usercheck(txt_usersfh.Text.Trim(), txt_userpass.Text, Convert.ToInt16(radl_usersf.SelectedValue))) { lblerror.Text = "用户名或密码错误！"; return; }
         Session["userdays"] = MyClass.userdays();
-        MyClass.runsql("update cs_online set overdate=now() where overdate is null and usersfh='" + Session["usersfh"].ToString().Replace("'", "''") + "'");
-        MyClass.runsql("insert into cs_online (usersfh,logindate,ip) values ('" + Session["usersfh"].ToString().Replace("'", "''") + "',now(),'" + Request.UserHostAddress + "')");
+        MyClass.runsql("update cs_online set overdate=now() where overdate is null and usersfh=@p0", null, Session["usersfh"].ToString());
+        MyClass.runsql("insert into cs_online (usersfh,logindate,ip) values (@p0,now(),@p1)", null, Session["usersfh"].ToString(), Request.UserHostAddress);
         Response.Redirect("index.aspx");
     }
 }

@@ -24,7 +24,7 @@ public partial class stu_djlist_index : System.Web.UI.Page
 		else
 		{
 			string str = Session["purview"].ToString(); 
-			string[] sArray = str.Split(',');
+			string[] sArray = str.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 			dttype=9;
 			foreach (string i in sArray)
 			{

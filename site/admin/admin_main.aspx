@@ -13,12 +13,6 @@ protected void GridView1_Paging(object sender, GridViewPageEventArgs e) { GridVi
 <%-- smty goes back with the page: a header filter (myddl_<i>_<field>) stays on for the next post (select, save, page) --%>
 <input type="hidden" name="smty" id="smty" value="<%: Request.Form["smty"] %>" />
 <input type="hidden" name="scrollTop" id="scrollTop" value="<%= scrollTop %>" />
-<%-- the page's query, sent with Ajaxsend=putparameter before admin_find looks for a row in it (查找) --%>
-<input type="hidden" name="mainsql" value="<%: ViewState["mainsql"] %>" />
-<input type="hidden" name="whr" value="<%: ViewState["whr"] %>" />
-<input type="hidden" name="screenwhr" value="<%: ViewState["screenwhr"] %>" />
-<input type="hidden" name="datewhr" value="<%: ViewState["datewhr"] %>" />
-<input type="hidden" name="sort" value="<%: ViewState["sort"] %>" />
 <% if (dt_main == null) { %>
 <p>未注册或试用期已满。</p>
 <% } else { %>

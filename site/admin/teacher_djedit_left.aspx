@@ -6,9 +6,8 @@
 </head>
 <body>
 <form id="fmain" runat="server">
-<input type="hidden" name="whr" id="whr" />
 <dl>
-<dt><input type="button" value="批量评分" onclick="var l=parent.mainiframe1;fmain.whr.value=l&&l.fmain&&l.fmain.whr?l.fmain.whr.value:'';return ajaxcmd('ff_pcpy','确定按标准答案批量评分吗？')" /></dt>
+<dt><input type="button" value="批量评分" onclick="return ajaxcmd('ff_pcpy','确定按标准答案批量评分吗？')" /></dt>
 <dd id="Dd1" style="display:none;margin:0"><iframe name="zcziframe" id="zcziframe" style="width:170px;height:320px;border:0"></iframe></dd>
 </dl>
 </form>

@@ -7,7 +7,6 @@
 <body>
 <form id="fmain" runat="server">
 <input type="hidden" name="scrollTop" id="scrollTop" value="<%= scrollTop %>" />
-<input type="hidden" name="whr" id="whr" value="<%= HttpUtility.HtmlAttributeEncode(whr) %>" />
 <asp:Button ID="Button9" runat="server" Text="分页/全部" OnCommand="GridView1_Pageyn" />
 <asp:GridView ID="GridView1" runat="server" DataKeyNames="id" AutoGenerateColumns="false" AllowPaging="true" PageSize="20" AllowSorting="true"
     Width="100%" OnRowCommand="GridView1_RowCommand" OnSelectedIndexChanging="GridView1_SelectedIndexChanging"

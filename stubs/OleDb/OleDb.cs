@@ -135,6 +135,7 @@ namespace System.Data.OleDb
         }
 
         public new OleDbDataReader ExecuteReader() { return (OleDbDataReader)ExecuteDbDataReader(CommandBehavior.Default); }
+        public new OleDbDataReader ExecuteReader(CommandBehavior behavior) { return (OleDbDataReader)ExecuteDbDataReader(behavior); }
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
         {

@@ -19,7 +19,13 @@ public class LoginTests
     [Fact]
     public void InitializeCreatesEveryTableWithItsDefaultRows()
     {
+        AddStudent("s000", "pw0");
+        var student = new Site();
+        student.Login("s000", "pw0", 3);
+        Assert.Equal("top:../index.aspx", student.Get("admin/admin_left.aspx?Ajaxsend=ff_initialize"));   // the database has an administrator: only he may
         var site = new Site();
+        Assert.Equal("top:../index.aspx", site.Get("admin/admin_left.aspx?Ajaxsend=ff_initialize"));
+        Assert.Contains("mainiframe", site.Login("admin", "admin", 1));
         Assert.Contains("已完成", site.Get("admin/admin_left.aspx?Ajaxsend=ff_initialize"));
         var tables = Site.Sql("show tables").Split('\n');
         foreach (var t in new[] { "cs_system", "cs_admin", "cs_student", "cs_xy", "cs_px", "cs_cs", "cs_sj", "cs_lx", "cs_dj", "cs_tk", "cs_st", "cs_tx", "cs_stjg", "cs_timer", "cs_online", "ff_mj" })

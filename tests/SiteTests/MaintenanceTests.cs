@@ -18,7 +18,13 @@ public class MaintenanceTests
 
     static MaintenanceTests() => File.Copy(Mdb, Made, true);
 
-    static string Ajax(string cmd) => new Site().Get("admin/admin_left.aspx?Ajaxsend=" + cmd);
+    // as the administrator: each call logs in, since a switch of database restarts the application and ends the session
+    static string Ajax(string cmd)
+    {
+        var admin = new Site();
+        admin.Login("admin", "admin", 1);
+        return admin.Get("admin/admin_left.aspx?Ajaxsend=" + cmd);
+    }
 
     static int Contype() => int.Parse(Regex.Match(File.ReadAllText(Site.Run + "/site/Web.config"), "key=\"contype\" value=\"(\\d)\"").Groups[1].Value);
 
@@ -173,7 +179,7 @@ public class MaintenanceTests
 
             // the timers follow the switch: the armed row in the Access file starts its exam; the failing one is written to log.txt
             Assert.Equal("2|3", WaitFor(() => Site.Lite(Mdb, "select c.csjd,t.timerty from cs_cs c,cs_timer t where c.bm=t.xmbm"), s => s == "2|3", 35));
-            Assert.Matches("Error01\\s*$", WaitFor(Log, s => s != log && Regex.IsMatch(s, "Error01\\s*$"), 5));
+            Assert.Contains("Error01", WaitFor(Log, s => s.Substring(log.Length).Contains("Error01"), 5).Substring(log.Length));
         }
         finally
         {

@@ -122,10 +122,9 @@ public class MonitorTests
 
         var t = Teacher("97204");
         t.Get("admin/teacher_djedit.aspx?csbm=97204");
-        string list = t.Get("admin/teacher_djlist.aspx?csbm=97204");
-        string whr = WebUtility.HtmlDecode(Regex.Match(list, "name=\"whr\" id=\"whr\" value=\"([^\"]*)\"").Groups[1].Value);
-        Assert.Equal("instr(csbm,'97204')=1", whr);
-        Assert.Equal("已完成", t.PostBack("admin/teacher_djedit_left.aspx?csbm=97204&xyfz=&ccfz=&Ajaxsend=ff_pcpy", new() { ["whr"] = whr }, t.Get("admin/teacher_djedit_left.aspx?csbm=97204&xyfz=&ccfz=")));
+        t.Get("admin/teacher_djlist.aspx?csbm=97204");
+        // the selection is the list's, kept by the server: a filter posted with the command does not widen it
+        Assert.Equal("已完成", t.PostBack("admin/teacher_djedit_left.aspx?csbm=97204&xyfz=&ccfz=&Ajaxsend=ff_pcpy", new() { ["whr"] = "1=1" }, t.Get("admin/teacher_djedit_left.aspx?csbm=97204&xyfz=&ccfz=")));
         Assert.Equal("t7d1\t25\t@/B计算机]3@/B计算机]4@/B计算机]5@/B计算机]6@/B计算机]7\nt7d2\t10\t@/B计算机]@/B计算机]4@/B计算机]@/B计算机]6@/B计算机]\nt7d3\t99\tNULL",
             Site.Sql("select usersfh,成绩,ifnull(判卷,'NULL') from cs_dj where csbm in ('97204','97205') order by usersfh"));
     }

@@ -81,7 +81,7 @@ public class DbClass : System.Web.UI.Page
     }
 
     // 执行SQL语句
-    public int runsql(string sql,object con=null)
+    public int runsql(string sql,object con=null,params object[] pars)
     {
        bool needconclose =false;
        bool syscon=sql.IndexOf("ff_listxm")>0;
@@ -90,9 +90,11 @@ public class DbClass : System.Web.UI.Page
        if (syscon ||contype==1)
        {
              OleDbCommand myCmd = new OleDbCommand(sql, (OleDbConnection)con);
+             addpars(myCmd,pars);
              st=myCmd.ExecuteNonQuery();
        }else{
             MySqlCommand myCmd=new MySqlCommand(sql, (MySqlConnection)con);
+            addpars(myCmd,pars);
             st=myCmd.ExecuteNonQuery();
         }
        if (needconclose ){closecon(con,syscon);}
@@ -107,7 +109,7 @@ public class DbClass : System.Web.UI.Page
         bool syscon=sql.IndexOf("ff_listxm")>0;
         if (con==null) {con=getcon(syscon);needconclose =true;}
         int st=0;
-        if (contype == 1)
+        if (syscon || contype == 1)
         {
              OleDbCommand myCmd = new OleDbCommand(sql, (OleDbConnection)con);
              myCmd.ExecuteNonQuery();
@@ -125,19 +127,19 @@ public class DbClass : System.Web.UI.Page
     }
 
     // 读取SQL语句，并返回第1个字段(integer)
-    public int getid(string sql,object con=null)
+    public int getid(string sql,object con=null,params object[] pars)
     {
         bool needconclose =false;
         bool syscon=sql.IndexOf("ff_listxm")>0;
         if (con==null) {con=getcon(syscon);needconclose =true;}
-        Object id =getidobj(sql,con); 
+        Object id =getidobj(sql,con,pars); 
         int st=(id == null || id == DBNull.Value)?0:Convert.ToInt32 ( id) ;
         if (needconclose ){closecon(con,syscon);}
         return st;
     }
 
       // 读取SQL语句，并返回第1个字段(Object)
-    public Object getidobj(string sql,object con=null)
+    public Object getidobj(string sql,object con=null,params object[] pars)
     {
         bool needconclose =false;
         bool syscon=sql.IndexOf("ff_listxm")>0;
@@ -146,9 +148,11 @@ public class DbClass : System.Web.UI.Page
         if (syscon || contype == 1)
         {
              OleDbCommand myCmd=new OleDbCommand(sql, (OleDbConnection)con);
+             addpars(myCmd,pars);
              id=myCmd.ExecuteScalar();
         }else{
             MySqlCommand myCmd=new MySqlCommand(sql, (MySqlConnection)con);
+            addpars(myCmd,pars);
             id=myCmd.ExecuteScalar();
         }
        if (needconclose ){closecon(con,syscon);}
@@ -157,7 +161,7 @@ public class DbClass : System.Web.UI.Page
 
 
     // 读取SQL语句，并返回1个Data表
-    public DataTable getdt(string sql,object con=null)
+    public DataTable getdt(string sql,object con=null,params object[] pars)
     {
         bool needconclose =false;
         bool syscon=sql.IndexOf("ff_listxm")>0;
@@ -166,9 +170,11 @@ public class DbClass : System.Web.UI.Page
         if (syscon || contype == 1)
         {
              OleDbDataAdapter oda=new OleDbDataAdapter(sql, (OleDbConnection)con);
+             addpars(oda.SelectCommand,pars);
              oda.Fill(dt);
         }else{
             MySqlDataAdapter myda=new MySqlDataAdapter(sql, (MySqlConnection)con);
+            addpars(myda.SelectCommand,pars);
             myda.Fill(dt);
         }
 
@@ -177,7 +183,7 @@ public class DbClass : System.Web.UI.Page
     }
 
     // 读取SQL语句，并返回第1行DataRow
-    public DataRow getdtr(string sql,object con=null,int myconty=0)
+    public DataRow getdtr(string sql,object con=null,int myconty=0,params object[] pars)
     {
         bool needconclose =false ;
         bool syscon=sql.IndexOf("ff_listxm")>0;
@@ -186,6 +192,7 @@ public class DbClass : System.Web.UI.Page
         if (syscon || myconty == 1)
         {
             OleDbDataAdapter oda=new OleDbDataAdapter (sql, (OleDbConnection)con);
+            addpars(oda.SelectCommand,pars);
             DataSet  ds=new DataSet ();
             oda.Fill(ds, 0, 1, "Orders");
             DataRow dr = ds.Tables[0].Rows.Count>0?ds.Tables[0].Rows[0]:null;     
@@ -193,12 +200,24 @@ public class DbClass : System.Web.UI.Page
             return dr;                                
         }else{
             MySqlDataAdapter myda=new MySqlDataAdapter (sql, (MySqlConnection)con);
+            addpars(myda.SelectCommand,pars);
             DataSet  ds=new DataSet ();
             myda.Fill(ds, 0, 1, "Orders");
             DataRow dr = ds.Tables[0].Rows.Count>0?ds.Tables[0].Rows[0]:null;      //取Dataset中第一个表
             if (needconclose ){closecon(con,syscon);}
             return dr;                                
         }        
+    }
+
+    // 参数: the values of @p0,@p1,... in the SQL text, in their order
+    void addpars(System.Data.Common.DbCommand cmd,object[] pars)
+    {
+        for (int i=0;i<pars.Length;i++)
+        {
+            System.Data.Common.DbParameter p=cmd.CreateParameter();
+            p.ParameterName="@p"+i; p.Value=pars[i];
+            cmd.Parameters.Add(p);
+        }
     }
 
     // 读取SQL语句，并返回DataSet
@@ -227,18 +246,18 @@ public class DbClass : System.Web.UI.Page
         bool syscon=sql.IndexOf("ff_listxm")>0;        
         if (con==null) {con=getcon(syscon);needconclose =true;}
         bool isK=false;
-        if ( contype == 1)
+        if (syscon || contype == 1)
         {
             OleDbCommand myCmd=new OleDbCommand (sql, (OleDbConnection)con); 
-            OleDbDataReader MyRecord= myCmd.ExecuteReader();//执行命令，运行语句
-            if (needconclose ){closecon(con,syscon);isK=MyRecord.Read();}
+            OleDbDataReader MyRecord= myCmd.ExecuteReader(needconclose?CommandBehavior.CloseConnection:CommandBehavior.Default);//执行命令，运行语句；关闭时一并关闭连接
+            isK=MyRecord.Read();
 
-            if (!isK) {return null;} else {return MyRecord;}
+            if (!isK) {MyRecord.Close();return null;} else {return MyRecord;}
         }else{
             MySqlCommand myCmd=new MySqlCommand (sql, (MySqlConnection)con); 
-            MySqlDataReader MyRecord= myCmd.ExecuteReader();//执行命令，运行语句
-            if (needconclose ){closecon(con,syscon);}
-            if (!isK) {return null;} else {return MyRecord;}
+            MySqlDataReader MyRecord= myCmd.ExecuteReader(needconclose?CommandBehavior.CloseConnection:CommandBehavior.Default);//执行命令，运行语句；关闭时一并关闭连接
+            isK=MyRecord.Read();
+            if (!isK) {MyRecord.Close();return null;} else {return MyRecord;}
         }
     }
 
@@ -384,14 +403,14 @@ public class DbClass : System.Web.UI.Page
              myda.InsertCommand = daBuilder.GetInsertCommand();
              myda.Update(dt);
              myda.InsertCommand.CommandText = "select @@identity as id";
-             id = Convert.ToInt16(myda.InsertCommand.ExecuteScalar());
+             id = Convert.ToInt32(myda.InsertCommand.ExecuteScalar());
         }else{
             MySqlDataAdapter myda=new MySqlDataAdapter(sql, (MySqlConnection)con);
             MySqlCommandBuilder daBuilder = new MySqlCommandBuilder(myda);
             myda.InsertCommand = daBuilder.GetInsertCommand();
             myda.Update(dt);
             myda.InsertCommand.CommandText = "select @@identity as id";
-            id = Convert.ToInt16(myda.InsertCommand.ExecuteScalar());
+            id = Convert.ToInt32(myda.InsertCommand.ExecuteScalar());
         }
 
         if (needconclose) { closecon(con, false); }
@@ -577,8 +596,8 @@ public class DbClass : System.Web.UI.Page
 
     public bool usercheck(string usersfh,string pwd,int usersf)
     {
-        string sql="select * from "+(usersf == 3 ?"cs_student":"cs_admin")+" where usersf="+usersf+" and usersfh='"+(usersfh ?? "").Replace("'", "''")+"'";
-        DataRow p=getdtr(sql) ;
+        string sql="select * from "+(usersf == 3 ?"cs_student":"cs_admin")+" where usersf="+usersf+" and usersfh=@p0";
+        DataRow p=getdtr(sql,null,0,usersfh ?? "") ;
         if (p==null){return false;}
         if (p["userpass"] != DBNull.Value)
         {
@@ -605,13 +624,37 @@ public class DbClass : System.Web.UI.Page
 
     public bool existf(string table,string filedname)
     {
-        DataTable dt=getdt("select * from " + table + " limit 0, 1");
+        DataTable dt=getdt(contype==1?"select top 1 * from " + table:"select * from " + table + " limit 0, 1");
         return dt.Columns.Contains(filedname);
     }
 
     public bool exist(string sql)
     {
        return  getidobj(sql)==null?false:true;
+    }
+
+    // 请求中带来的条件: only 字段=值 (with a ty- prefix, ~值~ for text), else null
+    public string reqwhr(string whr)
+    {
+        return Regex.IsMatch(whr ?? "", @"^(ty-\d:)?\w+=(\w+|~\w*~)$") ? whr : null;
+    }
+
+    // 请求中带来的排序: only " order by 字段[ desc],...", else null
+    public string reqsort(string sort)
+    {
+        return Regex.IsMatch(sort ?? "", @"^\s*order\s+by\s+\w+(\s+(asc|desc))?(\s*,\s*\w+(\s+(asc|desc))?)*\s*$", RegexOptions.IgnoreCase) ? sort : null;
+    }
+
+    // 上传文件夹: the full path of a folder inside the site's upload, photo, picture or images folder, else null
+    public string upfolderpath(string upfolder)
+    {
+        string root = Path.GetFullPath(Server.MapPath("~/"));
+        string path = Path.GetFullPath(Path.Combine(root, (upfolder ?? "").Replace('\\', '/').TrimStart('/'))).TrimEnd('/', '\\') + Path.DirectorySeparatorChar;
+        foreach (string s in new string[] { "upload", "photo", "picture", "images" })
+        {
+            if (path.StartsWith(Path.Combine(root, s) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase)) return path;
+        }
+        return null;
     }
 
     public void delpic(string sql,string strname)
@@ -1004,7 +1047,7 @@ public class DbClass : System.Web.UI.Page
                  p1=getid("Select id from ff_listxm where lb=3 and fbm='"+bmm+"' and tword='"+sttb +"'");
                  string sql;
                  
-                 if  (p1==0){ sql="insert into ff_listxm (lb,bh,fbh,tword,datatype,maxlen) values(3,"+ (sttb=="id"?0.1:( sttb=="xh"?0.2:(sttb=="bh"?0.3:(sttb=="bm"?0.4:bmtemp)  )  )  )  +",'"+bm+"','" +dtr2["COlUMN_NAME"].ToString() +"',"+dtr2["DATA_TYPE"].ToString()+","+maxlen+")" ;} else{sql="update ff_listxm set datatype="+dtr2["DATA_TYPE"].ToString()+",maxlen="+maxlen+" where id="+p1;}
+                 if  (p1==0){ sql="insert into ff_listxm (lb,bh,fbm,tword,datatype,maxlen) values(3,"+ (sttb=="id"?0.1:( sttb=="xh"?0.2:(sttb=="bh"?0.3:(sttb=="bm"?0.4:bmtemp)  )  )  )  +",'"+bmm+"','" +dtr2["COlUMN_NAME"].ToString() +"',"+dtr2["DATA_TYPE"].ToString()+","+maxlen+")" ;} else{sql="update ff_listxm set datatype="+dtr2["DATA_TYPE"].ToString()+",maxlen="+maxlen+" where id="+p1;}
                  p1=runsql(sql);
              }
          }
@@ -1026,7 +1069,7 @@ public class DbClass : System.Web.UI.Page
              Catalog MyCat2= new Catalog();
              MyCat2.Create("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" +path+"App_Data\\ffzxdata.mdb;Jet OLEDB:Engine Type=5");
         }else if (contype ==2 ) {
-            MySqlConnection  conMysql=new MySqlConnection("Host=localhost;UserName=root;Password=;Port=3306;CharSet=utf8;Allow Zero Datetime=true");
+            MySqlConnection  conMysql=new MySqlConnection(System.Configuration.ConfigurationManager.AppSettings["MySqlrootconstr"]);
            conMysql.Open();
            try{MySqlCommand cmd=new MySqlCommand("drop DATABASE ffzxdata;",conMysql);cmd.ExecuteNonQuery() ;}catch{}
           MySqlCommand cmd2=new MySqlCommand("CREATE DATABASE ffzxdata;",conMysql);
@@ -1123,10 +1166,11 @@ public class DbClass : System.Web.UI.Page
         //创建mysql链接
 
         //重新建一个数据库
-        MySqlConnection conMysql=new MySqlConnection("Host=localhost;UserName=root;Password=;Port=3306;CharSet=utf8;Allow Zero Datetime=true");
+        MySqlConnection conMysql=new MySqlConnection(System.Configuration.ConfigurationManager.AppSettings["MySqlrootconstr"]);
            conMysql.Open();
            try{MySqlCommand cmd=new MySqlCommand("drop DATABASE ffzxdata;",conMysql);cmd.ExecuteNonQuery() ;}catch{}
            try{MySqlCommand cmd2=new MySqlCommand("CREATE DATABASE ffzxdata;",conMysql);cmd2.ExecuteNonQuery() ;}catch{}
+           conMysql.Close();
 
         conMysql = new MySqlConnection(System.Configuration.ConfigurationManager.AppSettings["MySqlconstr"]);
         conMysql.Open();
@@ -1640,7 +1684,7 @@ public class DbClass : System.Web.UI.Page
                         else
                         {
                             uu = wRange.get_Value(Type.Missing).ToString().Replace(" ", "").ToUpper();   //这些字段值应该有唯一性
-                            p = getid("select id from " + gg + " where usersfh='" + uu + "'",con);
+                            p = getid("select id from " + gg + " where usersfh=@p0",con,uu);
                             if (p > 0) { continue; }
                         }
                     }

@@ -25,6 +25,11 @@ public partial class imgemanage : System.Web.UI.Page
             Response.Redirect("../index.aspx");
             Response.End();
         };
+        if (MyClass.upfolderpath(upfolder) == null)
+        {
+            Response.Write("只能管理上传文件夹");
+            Response.End();
+        }
         if (!IsPostBack)
         {
             //whr=whr上级界面传值传更大的值
@@ -42,6 +47,7 @@ public partial class imgemanage : System.Web.UI.Page
         else
         {
             whr = ViewState["whr"].ToString();
+            findwhr = Convert.ToString(ViewState["findwhr"]);
             datewhr = ViewState["datewhr"].ToString();
 
         }
@@ -121,7 +127,7 @@ public partial class imgemanage : System.Web.UI.Page
 
             dtr["xh"] = i;
             dtr["imgname"] = fi.Name;
-            dtr["exname"] = fi.Extension.Substring(1);
+            dtr["exname"] = fi.Extension.TrimStart('.');
             dtr["size"] = Convert.ToInt32(fi.Length);
             dt_main.Rows.Add(dtr);
         }
@@ -145,6 +151,10 @@ public partial class imgemanage : System.Web.UI.Page
 
             }
             dt_main = dt1.Copy();
+        }
+        if (ViewState["sortstr"] != null)
+        {
+            dt_main.DefaultView.Sort = ViewState["sortstr"].ToString();
         }
 
         return dt_main;

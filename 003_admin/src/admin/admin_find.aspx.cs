@@ -35,6 +35,7 @@ public partial class admin_find : System.Web.UI.Page
 
             dt_xm = getxmdt();
             oldurl = System.Convert.ToString(Request["oldurl"]);
+            if (!System.Text.RegularExpressions.Regex.IsMatch(oldurl ?? "", @"^[\w/.]+\.aspx(\?[\w=&]*)?$")) oldurl = "admin_main.aspx";
         }
         else
         {
@@ -62,6 +63,12 @@ public partial class admin_find : System.Web.UI.Page
         }
         s = s.Replace("'", "''");
         return MyClass.contype == 2 ? s.Replace("\\", "\\\\") : s;
+    }
+
+    //查找值: text between ~ ~ (the filter's quotes), any other type a number
+    private string findval(string s)
+    {
+        return datatype == 130 ? "~" + s.Replace("'", "''").Replace("~", "~~") + "~" : System.Convert.ToDouble(s).ToString();
     }
 
     public DataTable getxmdt()
@@ -211,7 +218,7 @@ public partial class admin_find : System.Web.UI.Page
                 str = System.Convert.ToString(Request[dvxm]) + "";
                 if (str != "")
                 {
-                    whr += (whr != "" ? " and " : "") + xm + "=" + str;
+                    whr += (whr != "" ? " and " : "") + xm + "=" + findval(str);
                 }
 
             }
@@ -222,7 +229,7 @@ public partial class admin_find : System.Web.UI.Page
                 str = System.Convert.ToString(Request[dvxm]) + "";
                 if (str != "")
                 {
-                    whr += datatype == 0x07 && MyClass.contype == 2 ? (whr != "" ? " and " : "") + xm + "=" + new MySqlDateTime(str) : (whr != "" ? " and " : "") + xm + "=" + (datatype == 130 ? "~" + str + "~" : str);
+                    whr += datatype == 0x07 && MyClass.contype == 2 ? (whr != "" ? " and " : "") + xm + "=" + new MySqlDateTime(str) : (whr != "" ? " and " : "") + xm + "=" + findval(str);
 
                 }
 
@@ -238,7 +245,7 @@ public partial class admin_find : System.Web.UI.Page
                 Response.Write("<script>top."
                     + (mlbm == "004" ? "jkiframe" : "mainiframe")
                     + ".mainiframe1.location.href=('" + oldurl + (oldurl.IndexOf("?") < 0 ? "?" : "&")
-                    + "mlbm=" + mlbm + "');</script>");
+                    + "mlbm=" + HttpUtility.JavaScriptStringEncode(mlbm) + "');</script>");
             }
             else
             {
@@ -265,7 +272,7 @@ public partial class admin_find : System.Web.UI.Page
                         Response.Write("<script>top."
                             + (mlbm == "004" ? "jkiframe" : "mainiframe")
                             + ".mainiframe1.location.href=('" + oldurl + (oldurl.IndexOf("?") < 0 ? "?" : "&")
-                            + "mlbm=" + mlbm + "" + "&find=1');</script>");
+                            + "mlbm=" + HttpUtility.JavaScriptStringEncode(mlbm) + "" + "&find=1');</script>");
                     }
                     else
                     {

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Web;
 
 public partial class admin_tree : System.Web.UI.Page
 {
@@ -21,8 +22,8 @@ public partial class admin_tree : System.Web.UI.Page
             }
             Response.End();
         }
-        whr = Convert.ToString(Request["whr"]);
-        sort =  Convert.ToString(Request["sort"]);
+        whr = MyClass.reqwhr(Request["whr"]);
+        sort =  MyClass.reqsort(Request["sort"]);
         mlbm = Convert.ToString(Request["mlbm"]);
         treebm = Convert.ToString(Request["treebm"]);
         bm = Convert.ToString(Request["bm"]);
@@ -117,7 +118,7 @@ public partial class admin_tree : System.Web.UI.Page
                     {
                         MyNode.Text = "<input type='checkbox' id='treeckb' onclick='javascript:tree_ckb()' value='" + dr[c + 1].ToString() + "' /><span onclick=\"javascript:return false;\">" + dr[c].ToString() + "</span>";
                     }
-                    MyNode.Value = dr[1].ToString();
+                    MyNode.Value = dr[c + 1].ToString();
                     if (pNode == null)
                     {
                         tr.Nodes.Add(MyNode);
@@ -216,13 +217,15 @@ public partial class admin_tree : System.Web.UI.Page
         string xyfz = Convert.ToString(Request["treenode_ex1"]) ?? "";
         string ccfz = Convert.ToString(Request["treenode_ex2"]) ?? "";
         string csbm = Convert.ToString(Request["treenode"]) ?? "";
-        string wher = (xyfz != "") ? "xyfz=" + xyfz : "";
-        wher += (ccfz != "") ? ((wher != "") ? (Convert.ToInt16(Request["ddl_ex1"]) == 0 ? " or " : " and ") : "") + "ccfz=" + ccfz : "";
+        string wher = (xyfz != "") ? "xyfz=" + Convert.ToInt32(xyfz) : "";
+        wher += (ccfz != "") ? ((wher != "") ? (Convert.ToInt16(Request["ddl_ex1"]) == 0 ? " or " : " and ") : "") + "ccfz=" + Convert.ToInt32(ccfz) : "";
         if (wher.IndexOf("or") > 0) { wher = "(" + wher + ")"; }
-        wher = "instr(csbm,'" + csbm + "')=1" + ((wher != "") ? " and " + wher : "");
+        wher = "instr(csbm,'" + sqlstr(csbm) + "')=1" + ((wher != "") ? " and " + wher : "");
         string datewhr = "";
         string bdate = Convert.ToString(Request["bdate"]) ?? "";
         string edate = Convert.ToString(Request["edate"]) ?? "";
+        DateTime day;
+        if ((bdate != "" && !DateTime.TryParse(bdate, out day)) || (edate != "" && !DateTime.TryParse(edate, out day))) { bdate = ""; edate = ""; }
         if (bdate != "" && edate == "")
         {
             datewhr = (MyClass.contype == 1) ? "whrdate>=#" + bdate + "#" : "Convert(whrdate, 'System.DateTime')>=#" + bdate + "#";
@@ -272,11 +275,11 @@ public partial class admin_tree : System.Web.UI.Page
         } 
        if (inputtype == "1")
         {
-            Response.Write("<script>top.mainiframe.mainiframe1.location.href=('admin_main.aspx?mlbm=" + mlbm + "');</script>");
+            Response.Write("<script>top.mainiframe.mainiframe1.location.href=('admin_main.aspx?mlbm=" + HttpUtility.JavaScriptStringEncode(mlbm) + "');</script>");
         }
         else if (inputtype == "4")
         {
-            Response.Write("<script>top.mainiframe.location.href=('teacher_djedit.aspx?csbm=" + sel + "');</script>");
+            Response.Write("<script>top.mainiframe.location.href=('teacher_djedit.aspx?csbm=" + HttpUtility.JavaScriptStringEncode(sel) + "');</script>");
         }
         Response.End();
     }

@@ -13,8 +13,17 @@ public partial class imgup : System.Web.UI.Page
     protected string Ajaxsend;
     protected void Page_Load(object sender, EventArgs e)
     {
+        if (Convert.ToString(Session["usersfh"]) == "")
+        {
+            Response.Redirect("../index.aspx");
+        }
         string ajxstype = Convert.ToString(Request["Ajaxsend"]);
         upfolder = (Request["upfolder"] == null) ? "upload" : Convert.ToString(Request["upfolder"]);
+        if (MyClass.upfolderpath(upfolder) == null)
+        {
+            Response.Write("只能上传到上传文件夹");
+            Response.End();
+        }
         Session["upfolder"] = upfolder;
         if (ajxstype != null && ajxstype == "loadallmb")
         {
@@ -69,14 +78,18 @@ public partial class imgup : System.Web.UI.Page
             Directory.CreateDirectory(serverpath);
         }
         HttpFileCollection files = Request.Files;
+        int n = 0;
         for (int i = 0; i < files.Count; i++)
         {
             HttpPostedFile postedFile = files[i];
             string filename = ((savefnm == null) ? Path.GetFileName(postedFile.FileName) : savefnm).ToLower();
+            if (Array.IndexOf(scriptext, Path.GetExtension(filename)) >= 0) continue;//服务器会执行的文件不上传
             postedFile.SaveAs(serverpath + filename);
+            n++;
         }
-        return files.Count;
+        return n;
 
     }
     protected DbClass MyClass = new DbClass();
+    protected string[] scriptext = { ".aspx", ".ashx", ".asmx", ".asax", ".ascx", ".axd", ".config", ".cs", ".master", ".svc", ".asp" };
 }

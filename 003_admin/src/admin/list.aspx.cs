@@ -25,7 +25,7 @@ public partial class admin_list : System.Web.UI.Page
     {
         if (!IsPostBack)
         {
-            whr = Request["whr"] + System.Convert.ToString(Session["whr"]);
+            whr = MyClass.reqwhr(Request["whr"]) + System.Convert.ToString(Session["whr"]);
             if (whr != "")
             {
                 whr = MyClass.getnormalwhr(whr);
@@ -54,7 +54,7 @@ public partial class admin_list : System.Web.UI.Page
         }
         this.Headertype = Headertype;
 
-        sort = System.Convert.ToString(Request["sort"]);
+        sort = MyClass.reqsort(Request["sort"]);
         mlbm = System.Convert.ToString(Request["mlbm"]);
         dtr = MyClass.getdtr("Select * from ff_listxm where lb<=2 and bm='" + sqlstr(mlbm) + "'");
         string showtype = dtr["TWORD"] + "";
@@ -108,7 +108,7 @@ public partial class admin_list : System.Web.UI.Page
         {
             if (((CheckBox)GridView1.Rows[j].FindControl("ckb")).Checked)
             {
-                int yid = System.Convert.ToInt16(dt_main.Rows[j]["id"]);
+                int yid = System.Convert.ToInt32(GridView1.DataKeys[j].Values["id"]);
                 sql = "insert into cs_st (tlbm,tx,审核,优先,难度,题干,答案,参考,计分标准,选项,picture,p_picture) select tlbm,tx,审核,优先,难度,题干,答案,参考,计分标准,选项,picture,p_picture from cs_tk where id=" + yid;
                 id = MyClass.runsqlInsert(sql);
                 sql = "update cs_st set yid=" + yid + ((defaultset ?? "") != "" ? "," + defaultset : "") + " where id=" + id;
@@ -121,7 +121,7 @@ public partial class admin_list : System.Web.UI.Page
 
     public void exbutton()
     {
-        sql = "Select TITLE,TWORD,parameterval from ff_listxm where lb=3 and fbh=" + mlbm + " order by BH";
+        sql = "Select TITLE,TWORD,parameterval from ff_listxm where lb=3 and fbh=" + System.Convert.ToInt32(mlbm) + " order by BH";
         dt3 = MyClass.getdt(sql);
         foreach (DataRow dtr3 in dt3.Rows)
         {            
@@ -289,7 +289,7 @@ public partial class admin_list : System.Web.UI.Page
 
     public void myddl_change(string idstr)
     {
-        string field = idstr.Substring(2);
+        string field = idstr.Substring(idstr.IndexOf('_') + 1);
         string ddlname = "GridView1$ctl01$" + field;
         str = System.Convert.ToString(Request[ddlname]);
         if (str != "<全部>")

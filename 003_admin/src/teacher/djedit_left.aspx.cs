@@ -42,7 +42,7 @@ public partial class teacher_djedit_left : System.Web.UI.Page
         csbm = Convert.ToString(Request["csbm"]);
         xyfz = Convert.ToString(Request["xyfz"]);
         ccfz = Convert.ToString(Request["ccfz"]);
-        whr = Convert.ToString(Request["whr"] + Session["whr"]);
+        whr = Convert.ToString(Session["pcwhr"]);
         string Ajaxsend = Convert.ToString(Request["Ajaxsend"]);//ajax调用指令
 
         if ((Ajaxsend ?? "") != "")

@@ -17,6 +17,7 @@ public partial class grade_index : System.Web.UI.Page
         {
 
             Response.Write("<script>window.top.location='../index.aspx';</" + "script>");
+            Response.End();
         }
 
     }

@@ -34,6 +34,10 @@ public partial class online_main : System.Web.UI.Page
     protected bool timeryn;
     protected void Page_Load(object sender, EventArgs e)
     {
+        if (Convert.ToString(Session["usersfh"]) == "")
+        {
+            Response.Redirect("../index.aspx");
+        }
         string qsztxx = Convert.ToString(Request["Ajaxsend"]);
         if (qsztxx != null)
         {
@@ -45,26 +49,21 @@ public partial class online_main : System.Web.UI.Page
             }
             if (qsztxx == "putparameter")
             {
-                Session["mainsql"] = Convert.ToString(Request["mainsql"]);
-                Session["whr"] = Convert.ToString(Request["whr"]);
-                Session["datewhr"] = Convert.ToString(Request["datewhr"]);
-                Session["screenwhr"] = Convert.ToString(Request["screenwhr"]);
-                Session["sort"] = Convert.ToString(Request["sort"]);
+                Session["mainsql"] = Convert.ToString(this.ViewState["mainsql"]);
+                Session["whr"] = Convert.ToString(this.ViewState["whr"]);
+                Session["datewhr"] = Convert.ToString(this.ViewState["datewhr"]);
+                Session["screenwhr"] = Convert.ToString(this.ViewState["screenwhr"]);
+                Session["sort"] = Convert.ToString(this.ViewState["sort"]);
                 Response.End();
             }
         }
 
         purview = Convert.ToString(Session["purview"]);
-        djid = Convert.ToInt16(Request["djid"]);
+        djid = Convert.ToInt32(Request["djid"]);
         radindex = Convert.ToInt16(Request["radlSex"]);
         radlSex.Items[radindex].Selected = true;
 
         mlbm = "004";
-
-        if (Convert.ToString(Session["usersfh"]) == "")
-        {
-            Response.Redirect("../index.aspx");
-        }
 
         if (!IsPostBack)
         {
@@ -74,6 +73,7 @@ public partial class online_main : System.Web.UI.Page
             datewhr = datewhr == "" ? "" : "(" + datewhr + " or " + datewhr.Replace("whrdate", "logindate") + ")";
             screenwhr = Session["screenwhr"] == null ? "" : MyClass.getnormalwhr(Session["screenwhr"].ToString());
             sort = Convert.ToString(Session["sort"]);
+            this.ViewState["sort"] = sort;
             this.ViewState["mlbm"] = mlbm;
             this.ViewState["mainsql"] = mainsql;
             this.ViewState["whr"] = whr;
@@ -269,7 +269,7 @@ public partial class online_main : System.Web.UI.Page
             e.Row.Attributes.Add("OnClick", "RowClick(" + GridView1.PageIndex
                                                  + "," + e.Row.RowIndex
                                                  + "," + GridView1.PageSize
-                                                 + "," + Convert.ToInt16("0" + DataBinder.Eval(e.Row.DataItem, "djid"))
+                                                 + "," + Convert.ToInt32("0" + DataBinder.Eval(e.Row.DataItem, "djid"))
                                                  + ");t=this.style.backgroundColor;");
 
 
@@ -332,8 +332,8 @@ public partial class online_main : System.Web.UI.Page
         if (djid > 0)
         {
             sql = "update cs_dj set cccmd=1 where id=" + djid;
+            MyClass.runsql(sql);
         }
-        MyClass.runsql(sql);
     }
 
     public void getindex()

@@ -32,11 +32,11 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
         string ajaxsend = Convert.ToString(Request["Ajaxsend"]); 
         if (ajaxsend == "putparameter")
         {
-            Session["mainsql"] = Convert.ToString(Request["mainsql"]);
-            Session["whr"] = Convert.ToString(Request["whr"]);
-            Session["datewhr"] = Convert.ToString(Request["datewhr"]);
-            Session["screenwhr"] = Convert.ToString(Request["screenwhr"]);
-            Session["sort"] = Convert.ToString(Request["sort"]);
+            Session["mainsql"] = Convert.ToString(ViewState["mainsql"]);
+            Session["whr"] = Convert.ToString(ViewState["whr"]);
+            Session["datewhr"] = Convert.ToString(ViewState["datewhr"]);
+            Session["screenwhr"] = Convert.ToString(ViewState["screenwhr"]);
+            Session["sort"] = Convert.ToString(ViewState["sort"]);
             Response.End();
         }
 
@@ -87,8 +87,9 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
             }
             else if (ajaxsend.Substring(0, 10) == "ff_loadimg")
             {
-                ff_loadimg(ajaxsend.Substring(11));
-                Response.Write("已完成");
+                string imgpath = MyClass.upfolderpath(ajaxsend.Substring(11));
+                if (imgpath != null) ff_loadimg(imgpath);
+                Response.Write(imgpath != null ? "已完成" : "只能从上传文件夹导入");
                 Response.End();
             }
             else if (ajaxsend == "GridView1_Loaddate")
@@ -740,7 +741,7 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
             {
                 dt_main.Rows.RemoveAt(dtindex + i1);
                 string ss = Convert.ToString(dtr0["TWORD"]);
-                sql = "DELETE FROM " + ss + " WHERE ID=" + Convert.ToInt16(GridView1.DataKeys[i1].Values["id"]);
+                sql = "DELETE FROM " + ss + " WHERE ID=" + Convert.ToInt32(GridView1.DataKeys[i1].Values["id"]);
                 MyClass.runsql(sql, null);
             }
         DetailsView1_Bing();
@@ -1096,13 +1097,13 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
     }
     public void myddl_change(string idstr)
     {
-        string column=idstr.Substring(2);
+        string column=idstr.Substring(idstr.IndexOf('_') + 1);
         string ctrlIDStr ="GridView1$ctl01$"+column; 
         str = Convert.ToString(Request[ctrlIDStr]);
         if (str != "<全部>")
             {
                 DataTable copyTable = dt_main.Clone();
-                DataRow[] drs = dt_main.Select(column + "='" + str + "'");
+                DataRow[] drs = dt_main.Select(column + "='" + (str + "").Replace("'", "''") + "'");
                 foreach (DataRow dr in drs)
                 {
                     copyTable.Rows.Add(dr.ItemArray);
@@ -1302,7 +1303,7 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
             {
                 Directory.CreateDirectory(saveDir);
             }
-            spic = new FileStream(saveDir + fn, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            spic = new FileStream(saveDir + fn, FileMode.Create, FileAccess.ReadWrite);
             spic.Write(pic, 0, pic.Length);
             spic.Close();
         }
@@ -1402,9 +1403,9 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
             fg = ff.Split('-');
             int tx = Convert.ToInt16(fg[0]);
             string tlbm;
-            if (fg.Length == 0)//没有下边分类
+            if (fg.Length == 1)//没有下边分类
             {
-                bjjg_xt(ssql, whr, tx, null, 0, stbm, out lbh);
+                bjjg_xt(ssql, whr, tx, null, 0, cs_cs, out lbh);
                 stzs += lbh;
             }
             else
@@ -1426,7 +1427,7 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
                     foreach (string ff2 in am1)//一级分类分理
                     {
                         am2 = ff2.Split(':');
-                        string tlbm2 = am2[0];
+                        string tlbm2 = sqlstr(am2[0]);
                         int sl1 = am2[1].IndexOf("%") < 0 ? Convert.ToInt16(am2[1]) : Convert.ToInt16(Convert.ToDouble(am2[1].Replace("%","")) / 100 * sl);
                         sl1 = sl1 > sl2 ? sl2 : sl1;
                         bjjg_xt(ssql, whr, tx, tlbm2, sl1, cs_cs, out lbh);

@@ -71,6 +71,7 @@ namespace WindowsFormsApplication1
             OleDbDataReader dr = cmd.ExecuteReader(); dr.Read();
             target = dr[0].ToString();
             string copydate = dr[1].ToString();
+            dr.Close();
             Fdatenow = DateTime.Now.ToString("yyyy-MM-dd");
             if (!Directory.Exists(target)) Directory.CreateDirectory(target);            
             if (copydate!=Fdatenow)
@@ -160,7 +161,7 @@ namespace WindowsFormsApplication1
                 {
                     tm[n, 0]= new Timer();
                     tm[n,0].Tag=n + "_2";
-                    tm[n, 0].Interval = Convert.ToInt32(diff1 * 1000);
+                    tm[n, 0].Interval = Convert.ToInt32(Math.Min(diff1 * 1000, int.MaxValue));//超过24.8天的，到时再定一次
                     tm[n, 0].Enabled = true;
                     tm[n, 0].Tick += new EventHandler(Timer_Tick);
                     msgstr = msgstr + "剩余开始时间" + n + ":" + diff1 + "\n";
@@ -174,7 +175,7 @@ namespace WindowsFormsApplication1
                     {
                         tm[n,1]=new Timer();
                         tm[n,1].Tag = n + "_3";
-                        tm[n, 1].Interval = Convert.ToInt32(diff * 1000);
+                        tm[n, 1].Interval = Convert.ToInt32(Math.Min(diff * 1000, int.MaxValue));
                         tm[n, 1].Enabled = true;
                         tm[n, 1].Tick += new EventHandler(Timer_Tick);
                         msgstr = msgstr + "剩余结束时间" + n + ":" + diff + "\n";
@@ -188,6 +189,13 @@ namespace WindowsFormsApplication1
             string tt=((Timer)sender).Tag.ToString();
             int n = int.Parse(tt.Split('_')[0]);
             int period = int.Parse(tt.Split('_')[1]);
+            DateTime due = Convert.ToDateTime(dt.Rows[n]["stdate"]).AddMinutes(period == 2 ? 0 : Convert.ToInt16(dt.Rows[n]["period"]));
+            if (due > DateTime.Now)//还没到时间: 再定时
+            {
+                ((Timer)sender).Interval = Convert.ToInt32(Math.Min((due - DateTime.Now).TotalMilliseconds + 1, int.MaxValue));
+                ((Timer)sender).Start();
+                return;
+            }
             string xmbm = dt.Rows[n]["xmbm"].ToString();
             OleDbConnection conn2 = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=|DataDirectory|\\ffzxdata.mdb");
             conn2.Open();

@@ -16,6 +16,12 @@ public partial class admin_left : System.Web.UI.Page
         string Ajaxsend = Convert.ToString(Request["Ajaxsend"]);
         if (Ajaxsend != null)
         {
+            //维护指令: only for an administrator; ff_initialize also while no administrator is there yet (a new install)
+            if (Convert.ToString(Session["usersf"]) != "1" && !(Ajaxsend == "ff_initialize" && !adminchk()))
+            {
+                Response.Write("top:../index.aspx");
+                Response.End();
+            }
             if (Ajaxsend == "ff_initialize")
             {
                 MyClass.initialize(Request.PhysicalApplicationPath);
@@ -139,7 +145,7 @@ public partial class admin_left : System.Web.UI.Page
                 string destFile = copypath1 + "\\" + copyname;
                 if (File.Exists(sourceFile))
                 {
-                    File.Copy(sourceFile, destFile);
+                    File.Copy(sourceFile, destFile, true);
                 }
             }
         }
@@ -218,9 +224,15 @@ public partial class admin_left : System.Web.UI.Page
         }
 
     }
+    //是否已有管理员: false while the main database or its administrator is missing
+    protected bool adminchk()
+    {
+        try { return MyClass.exist("select id from cs_admin where usersf=1"); }
+        catch { return false; }
+    }
     protected bool purview_chk(string purview_m, string purview_s)
     {
-        string[] array1 = purview_m.Split(',');
+        string[] array1 = purview_m.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
         string[] array2 = purview_s.Split(',');
         foreach (var s1 in array1)
         {

@@ -19,8 +19,9 @@ public partial class teacher_djlist : System.Web.UI.Page
         mlbm = (int)Convert.ToDouble(Request["mlbm"]);
         if (!IsPostBack)
         {
-            whr = Request["whr"] + Convert.ToString(Session["whr"]);
+            whr = MyClass.reqwhr(Request["whr"]) + Convert.ToString(Session["whr"]);
             this.ViewState["whr"] = whr;
+            Session["pcwhr"] = whr;//批量评分(teacher_djedit_left)用
             Session["whr"] = null;
         }
         else
@@ -101,8 +102,8 @@ public partial class teacher_djlist : System.Web.UI.Page
     {
         int dtindex = GridView1.PageIndex * GridView1.PageSize + e.NewSelectedIndex;
         this.ViewState["dtindex"] = dtindex;
-        djid = Convert.ToInt16(GridView1.DataKeys[e.NewSelectedIndex]["id"]);
-        xyid = Convert.ToInt16(dt_main.Rows[dtindex]["xyid"]);
+        djid = Convert.ToInt32(GridView1.DataKeys[e.NewSelectedIndex]["id"]);
+        xyid = Convert.ToInt32(dt_main.Rows[dtindex]["xyid"]);
         Response.Write("<script>window.top.mainiframe.mainiframe2.location='../student/stu_dj_main.aspx?djid=" + djid + "&dttype=4';</script>");
         Response.Write("<script>window.top.mainiframe.document.getElementById('main_iframe1').style.display = 'none';</script>");
         Response.Write("<script>window.top.mainiframe.document.getElementById('main_iframe2').style.display = '';</script>");
@@ -132,8 +133,8 @@ public partial class teacher_djlist : System.Web.UI.Page
             {
                 dt_main.Rows.RemoveAt(page_index + i);
 
-                string tablestr = "cs_" + Convert.ToString(dtr["TWORD"]);
-                sql = "DELETE FROM " + tablestr + " WHERE ID=" + Convert.ToInt16(GridView1.DataKeys[i].Values["id"]);
+                string tablestr = "cs_dj";
+                sql = "DELETE FROM " + tablestr + " WHERE ID=" + Convert.ToInt32(GridView1.DataKeys[i].Values["id"]);
                 MyClass.runsql(sql, null);
             }
         }

@@ -96,6 +96,11 @@ public class stu_dj_main : System.Web.UI.Page, System.Web.SessionState.IRequires
         int djkty = Convert.ToInt16(Request["djkty"]);
         djkname = dttype == 1 || djkty == 1 ? "ff_mj" : "cs_dj";
         djid = Convert.ToInt32(Request["djid"]);
+        //答卷只由本人作答和查看，评卷(dttype=4)只由管理员和教师
+        if (Convert.ToString(Session["usersfh"]) == "" || (djid != 0 && (dttype == 4 ? Convert.ToInt16(Session["usersf"]) == 3 : string.Compare(Convert.ToString(MyClass.getidobj("select usersfh from " + djkname + " where id=" + djid, null)), Convert.ToString(Session["usersfh"]), true) != 0)))
+        {
+            Response.Redirect("../index.aspx");
+        }
         if (IsPostBack)
         {
             smty = Convert.ToString(Request["smty"]) ?? "";
@@ -153,12 +158,16 @@ public class stu_dj_main : System.Web.UI.Page, System.Web.SessionState.IRequires
             {
                 csbm = csbm.Substring(0, csbm.Length - 3);
             }
-            dtr_cs = MyClass.getdtr("Select *,cs_sj.bm as sj_bm FROM (cs_cs INNER JOIN cs_lx on cs_lx.bm like " + (MyClass.contype == 1 ? "cs_cs.bm+'%'" : "CONCAT(cs_cs.bm,'%')") + ") LEFT JOIN cs_sj on cs_lx.lxjbm=cs_sj.bm where cs_lx.bm='" + sqlstr(lxbm) + "'", null, 0);
+            sql = "Select *,cs_sj.bm as sj_bm,cs_cs.bm as cs_bm FROM (cs_cs INNER JOIN cs_lx on cs_lx.bm like " + (MyClass.contype == 1 ? "cs_cs.bm+'%'" : "CONCAT(cs_cs.bm,'%')") + ") LEFT JOIN cs_sj on cs_lx.lxjbm=cs_sj.bm where cs_lx.bm='" + sqlstr(lxbm) + "'";
+            ViewState["str_cs"] = sql;
+            dtr_cs = MyClass.getdtr(sql, null, 0);
             stsource = dtr_cs["source"] == DBNull.Value || Convert.ToInt16(dtr_cs["source"]) == 0 ? "cs_tk" : "cs_st";
             stbm = dtr_cs["stbm"] != DBNull.Value ? Convert.ToString(dtr_cs["stbm"]) : stsource == "cs_st" ? Convert.ToString(dtr_cs["sj_bm"]) : Convert.ToString(dtr_cs["cs_bm"]).Substring(0, 3);
             whr = getwhr(stsource, stbm);
             sql = "select * from " + stsource + ((whr ?? "") != "" ? " where " + whr : "") + " order by tx,题号,xh,id";
             dt_sj = MyClass.getdt(sql, null);
+            ViewState["whr"] = whr;
+            ViewState["stb"] = sjdttostb(dt_sj);
             stzs = dt_sj.Rows.Count;
             djm_dj = new string[stzs];
             djm_pj = new string[stzs];
@@ -179,8 +188,8 @@ public class stu_dj_main : System.Web.UI.Page, System.Web.SessionState.IRequires
             dtr_cs = MyClass.getdtr(sql, null, 0);
             if (djid != 0)
             {
-                xyid = dtr_cs["xyid"] == DBNull.Value ? 0 : Convert.ToInt16(dtr_cs["xyid"]);
-                cj = dtr_cs["成绩"] == DBNull.Value ? 0 : Convert.ToInt16(dtr_cs["成绩"]);
+                xyid = dtr_cs["xyid"] == DBNull.Value ? 0 : Convert.ToInt32(dtr_cs["xyid"]);
+                cj = dtr_cs["成绩"] == DBNull.Value ? 0 : Convert.ToDouble(dtr_cs["成绩"]);
                 csbm = dtr_cs["cs_bm"].ToString();
             }
             dtr_xy = MyClass.getdtr("Select * FROM  cs_xy where id=" + xyid, null, 0);
@@ -292,7 +301,8 @@ public class stu_dj_main : System.Web.UI.Page, System.Web.SessionState.IRequires
         else
         {
             ids = MyClass.getrandom(ids);
-            str1 = string.Join(";", ids, 0, sl);
+            sl_g = Math.Min(sl, count);
+            str1 = string.Join(";", ids, 0, sl_g);
         }
         return true;
     }
@@ -413,7 +423,7 @@ public class stu_dj_main : System.Web.UI.Page, System.Web.SessionState.IRequires
                 ids = "";
             }
             count++;
-            ids = ids + Convert.ToInt16(row["id"]) + ";";
+            ids = ids + Convert.ToInt32(row["id"]) + ";";
         }
         groups = groups + "/" + tx + "_" + count + "_" + ids.Substring(0, ids.Length - 1);
         result += groups;
@@ -426,6 +436,7 @@ public class stu_dj_main : System.Web.UI.Page, System.Web.SessionState.IRequires
 
     public string getstb()
     {
+        stzs = 0;
         stjg = dtr_cs["stjg"].ToString();
         int count;
         string ids;
@@ -609,7 +620,7 @@ public class stu_dj_main : System.Web.UI.Page, System.Web.SessionState.IRequires
                 Response.Write("<tr><td></td><td><table width='100%' border='1' ><tr><td style='width: 300px'>");
                 string pjr = Regex.Split(Regex.Split(dtr_cs["判卷"].ToString(), "@/B")[txxh], "]")[0];
                 Response.Write("评分人 <input name='pjr" + tx + "' value='" + pjr + "'  size='6'/>");
-                Response.Write("\u3000<input type='Button' name='nowuser' style='width: 80px' value='当前用户' onclick=\"pjr" + tx + ".value='" + username + "'\" />");
+                Response.Write("\u3000<input type='Button' name='nowuser' style='width: 80px' value='当前用户' onclick=\"pjr" + tx + ".value='" + System.Web.HttpUtility.HtmlAttributeEncode(System.Web.HttpUtility.JavaScriptStringEncode(username)) + "'\" />");
                 string key = "txex_" + tx;
                 string remark = "";
                 if (exstr.IndexOf(key + ":") >= 0)

@@ -91,13 +91,17 @@ public partial class stu_dj_index :System.Web.UI.Page
             stzs = Convert.ToInt32(Request["stzs"]);
 
             ip = Request.ServerVariables.Get("Remote_Addr");
+            if (Convert.ToString(Session["usersfh"]) == "")
+            {
+                Response.Redirect("../index.aspx");
+            }
             usersfh = (Session["usersfh"] != null ? Session["usersfh"] : Request["usersfh"]).ToString();
             username = (Session["username"] != null ? Session["username"] : Request["username"]).ToString();
 
             if (!IsPostBack)
             {
                 int clearid = Convert.ToInt32(Request["clearid"]);
-                if (clearid > 0)
+                if (clearid > 0 && djchk(clearid))//只清除本人的答卷
                 {
                     clear(clearid);
                     djid = clearid;
@@ -131,6 +135,10 @@ public partial class stu_dj_index :System.Web.UI.Page
                     }
                 }
 
+                if (djid != 0 && !djchk(djid))
+                {
+                    Response.Redirect("../index.aspx");//只打开本人的答卷
+                }
                 if (djid != 0)
                 {
                     sql = "Select *,cs_sj.bm as sj_bm FROM (cs_cs LEFT JOIN cs_sj on cs_cs." + (dttype == 0 ? "csjbm" : "mcjbm") + "=cs_sj.bm)  LEFT JOIN  " + djkname + " on cs_cs.bm=" + djkname + ".csbm where  " + djkname + ".id=" + djid;
@@ -142,8 +150,8 @@ public partial class stu_dj_index :System.Web.UI.Page
                 dtr_cs = MyClass.getdtr(sql, null);
                 if (djid != 0)
                 {
-                    xyid = (dtr_cs["xyid"] == System.DBNull.Value ? 0 : Convert.ToInt16(dtr_cs["xyid"]));
-                    cj = (dtr_cs["成绩"] == System.DBNull.Value ? 0 : Convert.ToInt16(dtr_cs["成绩"]));
+                    xyid = (dtr_cs["xyid"] == System.DBNull.Value ? 0 : Convert.ToInt32(dtr_cs["xyid"]));
+                    cj = (dtr_cs["成绩"] == System.DBNull.Value ? 0 : Convert.ToDouble(dtr_cs["成绩"]));
                     csbm = dtr_cs["csbm"].ToString();
                 }
                 dtr_xy = MyClass.getdtr("Select * FROM  cs_xy where id=" + xyid,null);
@@ -189,7 +197,7 @@ public partial class stu_dj_index :System.Web.UI.Page
                                 }
                             }
                         }
-                        if (djid != 0 && (Convert.ToString(dtr_cs["答卷IP"]) == "") && (dtr_cs["dsty"] != System.DBNull.Value && Convert.ToInt16(dtr_cs["dsty"] != System.DBNull.Value) > 0) &&
+                        if (djid != 0 && (Convert.ToString(dtr_cs["答卷IP"]) == "") && (dtr_cs["dsty"] != System.DBNull.Value && Convert.ToInt16(dtr_cs["dsty"]) > 0) &&
                             (dtr_cs["cslong_in"] != System.DBNull.Value && Convert.ToInt16(dtr_cs["cslong_in"]) > 0) && dtr_cs["bdate"] != System.DBNull.Value && dtr_cs["cslong"] != System.DBNull.Value)
                         {
                                 DateTime kssj = Convert.ToDateTime(dtr_cs["bdate"]);
@@ -241,9 +249,15 @@ public partial class stu_dj_index :System.Web.UI.Page
         System.Threading.Thread.Sleep(500);
     }
 
-    private static string sqlstr(string value)
+    private string sqlstr(string value)
     {
-        return value == null ? null : value.Replace("'", "''");
+        return value == null ? null : (MyClass.contype == 1 ? value : value.Replace("\\", "\\\\")).Replace("'", "''");
+    }
+
+    //答卷是否为本人的
+    private bool djchk(int id)
+    {
+        return string.Compare(Convert.ToString(MyClass.getidobj("select usersfh from " + djkname + " where id=" + id, null)), usersfh, true) == 0;
     }
 
     /// <summary>

@@ -28,6 +28,10 @@ public partial class stu_jglist : System.Web.UI.Page
         csbm = Convert.ToString(Request["csbm"]);
         djid = Convert.ToInt32(Request["djid"]);
         djkty = Convert.ToString(Request["djkty"]);
+        pxbm = Convert.ToString(Request["pxbm"]);
+        xyfz = Convert.ToInt16(Request["xyfz"]);
+        xyxh = Convert.ToInt16(Request["xyxh"]);
+        xyid = Convert.ToInt32(Request["xyid"]);
         btn_ok.Attributes.Add("onclick", "return ok_click();");
 
         if (!IsPostBack)
@@ -51,10 +55,6 @@ public partial class stu_jglist : System.Web.UI.Page
     {
         int indx = Convert.ToInt16(Request["RadioVal"]);
         int stjgbh =Convert.ToInt16( GridView1.DataKeys[indx].Values["bh"]);
-        pxbm = Convert.ToString(Request["pxbm"]);
-        xyfz = Convert.ToInt16(Request["xyfz"]); ;
-        xyxh = Convert.ToInt16(Request["xyxh"]); ;
-        xyid = Convert.ToInt16(Request["xyid"]); ;
         Response.Redirect("stu_dj_main.aspx?xyid=" + xyid + "&djid=" + djid + "&csbm=" + csbm + "&pxbm=" + pxbm + "&xyfz=" + xyfz + "&xyxh=" + xyxh + "&dttype=" + dttype + "&djkty=" + djkty + "&stjgbh=" + stjgbh);
         Response.End();
 
@@ -73,8 +73,8 @@ public partial class stu_jglist : System.Web.UI.Page
         }
     }
 
-    private static string sqlstr(string value)
+    private string sqlstr(string value)
     {
-        return value == null ? null : value.Replace("'", "''");
+        return value == null ? null : (MyClass.contype == 1 ? value : value.Replace("\\", "\\\\")).Replace("'", "''");
     }
 }
