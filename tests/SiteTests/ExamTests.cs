@@ -99,10 +99,14 @@ public class ExamTests
         Assert.Equal("14", Site.Sql("select 成绩 from ff_mj where usersfh='t6a2' and csbm='96202' and dttype=1"));
 
         Assert.Contains("练习96202", s.Get("student/stu_djlist_main.aspx?dttype=3"));
-        string practice = s.Get("student/stu_dj_main.aspx?xyid=0&djid=0&csbm=96202001&xyfz=0&xyxh=1&dttype=3");
+        const string lx = "student/stu_dj_main.aspx?xyid=0&djid=0&csbm=96202001&xyfz=0&xyxh=1&dttype=3";
+        string practice = s.Get(lx);
         Assert.Contains("单选96P2", practice);
         Assert.Contains("答案:\u3000北京,华盛顿^北京,华府", practice);
+        Assert.Equal("14", Send(s, lx, practice, 4, "2", "1", "1", "北京,华府", "不好"));   // scored, kept nowhere
         Assert.Equal("0", Site.Sql("select count(*) from cs_dj where usersfh='t6a2'"));
+        Site.Sql("update cs_sj set source=0 where bm='96P2'");   // the bank (cs_tk) by the exam's code
+        Assert.Contains("练习96202", s.Get(lx));
     }
 
     [Fact]
@@ -116,7 +120,9 @@ public class ExamTests
         Assert.Contains("已超过开考后允许入场的时间（10分钟）", s.Get(late.TrimStart('/')));
         string djid = Site.Sql("select id from cs_dj where usersfh='t6a3'");
 
-        Site.Sql("update cs_cs set cslong_in=60 where bm='96203'");
+        Site.Sql("update cs_cs set dsty=0 where bm='96203'");   // no timer: no entry limit
+        Assert.NotNull(Enter(s, "96203", out _, djid: int.Parse(djid)));
+        Site.Sql($"update cs_cs set dsty=2,cslong_in=60 where bm='96203'; update cs_dj set 答卷ip=null where id={djid}");
         string sheet = Enter(s, "96203", out _, djid: int.Parse(djid));
         Assert.Matches("djinit\\(0, \\d+, \\d+, 2, 3600, 1[78]\\d\\d, 0\\)", s.Get(sheet));
 
@@ -182,6 +188,29 @@ public class ExamTests
         string sheet = s.PostBack(url.TrimStart('/'), new() { ["RadioVal"] = row, ["btn_ok"] = "确定" }, jg);
         Assert.Equal(4, Regex.Matches(sheet, "name='(st\\d+)'").Select(m => m.Groups[1].Value).Distinct().Count());
         Assert.Matches("^cs_st@/A4@/A/1_3_\\d+;\\d+;\\d+/3_1_\\d+$", Site.Sql("select stb from cs_dj where usersfh='t6a6'"));
+        // an exam without structures goes on to the sheet with the student's entry
+        Assert.Contains("xyid=5&djid=0&csbm=96299&pxbm=P&xyfz=1&xyxh=2", s.GetResponse("student/stu_jglist.aspx?xyid=5&djid=0&csbm=96299&pxbm=P&xyfz=1&xyxh=2&dttype=0&djkty=0").RequestMessage.RequestUri.Query);
+    }
+
+    // a sheet is its student's: another student, or a visitor, can neither open, answer, clear nor grade it
+    [Fact]
+    public void OnlyItsStudentOpensAnswersOrClearsASheet()
+    {
+        AddExam("96210", "96PA", "t6b1", "t6b2");
+        var owner = Student("t6b1");
+        string sheet = Enter(owner, "96210", out _), djid = Site.Sql("select id from cs_dj where usersfh='t6b1'");
+        Assert.Equal("14", Send(owner, sheet, owner.Get(sheet), 4, "2", "1", "1", "北京,华府", "不好"));
+        var other = Student("t6b2");
+        string own = Enter(other, "96210", out _), page = other.Get(own);
+        string Opened(Site s, string url) => s.GetResponse(url).RequestMessage.RequestUri.AbsolutePath;
+        Assert.Equal("/index.aspx", Opened(other, sheet));
+        Assert.Equal("/index.aspx", Opened(new Site(), sheet));
+        Assert.Equal("/index.aspx", Opened(other, $"student/stu_dj_main.aspx?djid={djid}&dttype=4"));
+        Send(other, own.Replace("djid=" + Site.Sql("select id from cs_dj where usersfh='t6b2'"), "djid=" + djid), page, 4, "1", "", "", "", "");
+        Assert.Null(Enter(other, "96210", out string url, djid: int.Parse(djid)));
+        Assert.Equal("/index.aspx", new System.Uri("http://x" + url).AbsolutePath);
+        Enter(other, "96210", out _, extra: $"&clearid={djid}");
+        Assert.Equal("14\t@/B2@/B1@/B1@/B北京,华府@/B不好\t127.0.0.1", Site.Sql($"select 成绩,答卷,答卷ip from cs_dj where id={djid}"));
     }
 
     [Fact]
@@ -193,7 +222,8 @@ public class ExamTests
         Enter(s, "96207", out _);
         string djid = Site.Sql("select id from cs_dj where usersfh='t6a7'");
         // per structure: the drawn topics (tlbm, sorted) of the single choices and of the true/false questions
-        foreach (var (bh, tx1, tx3) in new[] { (0, "^[abc]{2}$", "^aa$"), (1, "^abc$", "^a$"), (2, "^aa[bc]{2}$", "^$"), (3, "^$", "^aa$") })
+        Site.Sql("insert into cs_stjg (bm,bh,stjg,yn) values ('96207',4,'1-9',1)");   // more than the paper holds: all of them
+        foreach (var (bh, tx1, tx3) in new[] { (0, "^[abc]{2}$", "^aa$"), (1, "^abc$", "^a$"), (2, "^aa[bc]{2}$", "^$"), (3, "^$", "^aa$"), (4, "^aabbc$", "^$") })
         {
             Site.Sql($"update cs_dj set stb=null where id={djid}");
             s.Get($"student/stu_dj_main.aspx?djid={djid}&dttype=0&stjgbh={bh}");

@@ -167,12 +167,12 @@ public class ExcelTests : IDisposable
     {
         LoginTests.AddStudent("t5l1", "old");
         var wb = AllTemplate("新名");
-        Fill(wb.GetSheet("cs_student"), 6, 3.0, "t5l3", "丙", null, "123");
+        Fill(wb.GetSheet("cs_student"), 6, 3.0, "t5l'3", "丙", null, "123");
         Assert.Contains("已完成", Upload("admin/imgup.aspx?smty=0&upfolder=upload", "upfile", "temp.xls", Bytes(wb)));
         string answer = admin.Get("admin/admin_left.aspx?Ajaxsend=ff_loadall");
         Assert.Contains("SetPorgressBar(100);", answer);
         Assert.EndsWith("已完成", answer);
-        Assert.Equal($"t5l1\t学员t5l1\t{LoginTests.Md5("old")}\nt5l2\t乙\tmd5_ABC\nt5l3\t丙\t{LoginTests.Md5("123")}",
+        Assert.Equal($"t5l'3\t丙\t{LoginTests.Md5("123")}\nt5l1\t学员t5l1\t{LoginTests.Md5("old")}\nt5l2\t乙\tmd5_ABC",
             Site.Sql("select usersfh,username,userpass from cs_student where usersfh like 't5%' order by usersfh"));
         Assert.Equal("培训新名", Site.Sql("select pxname from cs_px where bm='95L'"));
         Assert.Equal("1\t1\n2\t0", Site.Sql("select bh,yn from cs_stjg where bm='95L' order by bh"));

@@ -70,6 +70,7 @@ public class LoginTests
         Assert.Contains("用户名或密码错误", site.Login("admin", "nope", 1));
         Assert.Contains("用户名或密码错误", site.Login("admin", "admin", 2));
         Assert.Contains("请输入用户名和密码", site.Login("admin", "", 1));
+        Assert.Contains("用户名或密码错误", site.Login("admin\\", "admin", 1));   // a backslash is part of the name, under MySQL too
         Assert.Contains("index.aspx", site.GetResponse("admin/admin_main.aspx?mlbm=202").RequestMessage.RequestUri.ToString());
     }
 

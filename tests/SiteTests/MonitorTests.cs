@@ -123,6 +123,8 @@ public class MonitorTests
         var t = Teacher("97204");
         t.Get("admin/teacher_djedit.aspx?csbm=97204");
         t.Get("admin/teacher_djlist.aspx?csbm=97204");
+        foreach (var visitor in new[] { "admin/teacher_djedit_left.aspx?Ajaxsend=ff_pcpy", "admin/online_main.aspx?Ajaxsend=dj_handin" })   // no login, no command
+            Assert.Equal("/index.aspx", new Site().GetResponse(visitor).RequestMessage.RequestUri.AbsolutePath);
         // the selection is the list's, kept by the server: a filter posted with the command does not widen it
         Assert.Equal("已完成", t.PostBack("admin/teacher_djedit_left.aspx?csbm=97204&xyfz=&ccfz=&Ajaxsend=ff_pcpy", new() { ["whr"] = "1=1" }, t.Get("admin/teacher_djedit_left.aspx?csbm=97204&xyfz=&ccfz=")));
         Assert.Equal("t7d1\t25\t@/B计算机]3@/B计算机]4@/B计算机]5@/B计算机]6@/B计算机]7\nt7d2\t10\t@/B计算机]@/B计算机]4@/B计算机]@/B计算机]6@/B计算机]\nt7d3\t99\tNULL",

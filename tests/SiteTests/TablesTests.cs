@@ -130,6 +130,8 @@ public class TablesTests
         Assert.Equal("94C2,94C1,94C5,94C3", Order());
         p.Select("94C5").Click("Button3");
         Assert.Equal("94C2,94C1,94C3", Order());
+        Sql("update cs_px set id=40000+id where bm='94C3'");
+        p = Screened(p.S, "201", ("培训名称", "t4增删"));
         p.Click("Button5", (p.Ckb("94C2"), "on"), (p.Ckb("94C3"), "on"));
         Assert.Equal("94C1", Order());
     }
@@ -194,9 +196,9 @@ public class TablesTests
         Assert.StartsWith(Main + "206", p.Url);
         Assert.Contains("暂无记录", p.Html);
         Assert.Contains("mainiframe2.location.href=('admin_list.aspx?mlbm=207')", p.Cmd("st_题库选题").Html);
-        var l = new Pg(s, "admin/admin_list.aspx?mlbm=207").Click("btn_page");
+        var l = new Pg(s, "admin/admin_list.aspx?mlbm=207").Click("btn_page").Grid("Sort$题干").Grid("Sort$题干");   // the rows as they are shown
         Assert.Contains("fmain.smty.value ='refresh'", l.Click("excmd", (l.Ckb("t4题一"), "on"), (l.Ckb("t4题三"), "on")).Html);
-        Assert.Equal("t4题一,1,1|t4题三,0,0", Sql("select group_concat(concat_ws(',',s.题干,s.答案,s.审核) order by s.id separator '|') from cs_st s join cs_tk k on k.id=s.yid and k.题干=s.题干 where s.stbm='94S2'"));
+        Assert.Equal("t4题一,1,1|t4题三,0,0", Sql("select group_concat(concat_ws(',',s.题干,s.答案,s.审核) order by s.题干 separator '|') from cs_st s join cs_tk k on k.id=s.yid and k.题干=s.题干 where s.stbm='94S2'"));
         Assert.Equal(2, p.Post(("smty", "refresh"), ("excmd", "excmd")).Rows().Count);
     }
 
@@ -256,7 +258,12 @@ public class TablesTests
 
         p = Screened(s, "202", ("考试编码", "94R01")).Select("94R01");
         p.Ajax("bjjg01", ("DetailsView1$bjjg", "1-5[r1:2|r2:40%],3-9"));
-        Assert.Equal("1 r1 1:2,1 r2 1:2,1 r3 1:1,3 r1 1:1,3 r2 1:1", Sql("select group_concat(concat(tx,' ',tlbm,' ',审核,':',n) order by tx,tlbm) from (select tx,tlbm,审核,count(*) n from cs_tk where stbm='94RK' and bjbm='94R01' group by tx,tlbm,审核) c"));
+        string Drawn() => Sql("select group_concat(concat(tx,' ',tlbm,' ',审核,':',n) order by tx,tlbm) from (select tx,tlbm,审核,count(*) n from cs_tk where stbm='94RK' and bjbm='94R01' group by tx,tlbm,审核) c");
+        Assert.Equal("1 r1 1:2,1 r2 1:2,1 r3 1:1,3 r1 1:1,3 r2 1:1", Drawn());
+        // a type alone takes all its questions; a topic code with a quote is a value
+        p.Ajax("bjjg02", ("DetailsView1$bjjg", ""));
+        Assert.Equal("抽题完成", p.Ajax("bjjg01", ("DetailsView1$bjjg", "3,1-1[r'1:1]")));
+        Assert.Equal("1\t1\n3\t2", Sql("select tx,count(*) from cs_tk where stbm='94RK' and bjbm='94R01' group by tx order by tx"));
     }
 
     // training 94G: exam 94G01 through the training, 94G02 directly; t4g3 is registered online (regtype 1)
@@ -293,6 +300,8 @@ public class TablesTests
         File.WriteAllBytes(Site.Run + "/site/upload/t4load/t4i9_学员i9.jpg", jpg);
         Assert.Equal("已完成", s.Get(Main + "211&Ajaxsend=ff_loadimg_upload/t4load/"));
         Assert.Equal(jpg, File.ReadAllBytes(Site.Run + "/site/photo/t4i9_学员i9.jpg"));
+        Assert.Equal("只能从上传文件夹导入", s.Get(Main + "211&Ajaxsend=ff_loadimg_App_Data/"));
+        Assert.False(File.Exists(Site.Run + "/site/photo/ffsys.mdb"));
     }
 
     [Fact]
@@ -302,8 +311,8 @@ public class TablesTests
         var s = Admin();
         var p = Screened(s, "207", ("DetailsView1$审核", "1"), ("题库编码", "94F"));
         Assert.Equal("3", p.Count);
-        // 查找 hands the page's query over (putparameter); each 查找 then marks the next row found
-        Assert.Equal("", p.Ajax("putparameter"));
+        // 查找 hands the page's query over (putparameter: the one the page keeps, not one posted with it); each 查找 then marks the next row found
+        Assert.Equal("", p.Ajax("putparameter", ("mainsql", "Select * FROM cs_admin")));
         var f = new Pg(s, "admin/admin_find.aspx?smty=1&mlbm=207");
         foreach (var found in new[] { "t4找一", "t4找四" })
         {
@@ -311,6 +320,7 @@ public class TablesTests
             Assert.Contains(">" + found + "<", new Pg(s, Main + "207&find=1").Rows().Single(r => r.Contains("Yellow")));
         }
         Assert.Contains("重新查找", f.Click("Btn_ok", (f.Name("题类"), "f1")).Html);
+        Assert.Contains("暂无记录", Screened(s, "207", ("题库编码", "94F'")).Html);   // a quote is part of the value
     }
 
     // training tree 702 above 学员报名 (treesource 1: codes 3 characters a level); exam tree 704 (treesource 2)
@@ -336,9 +346,27 @@ public class TablesTests
         var y = new Pg(s, "admin/admin_tree.aspx?treemode=3&treesource=2&inputtype=4&treebm=704");
         Assert.Contains(">t4树考<", y.Html);
         Assert.Contains("top.mainiframe.location.href=('teacher_djedit.aspx?csbm=946001')", y.Click("excmd", ("treenode", "946001")).Html);
+        y = new Pg(s, "admin/admin_tree.aspx?treemode=3&treesource=2&inputtype=4&treebm=704");
+        Assert.Contains("csbm=946001\\u0027);alert(\\u0027x')", y.Click("excmd", ("treenode", "946001');alert('x")).Html);
         Assert.Equal("instr(csbm,'946001')=1 and (xyfz=1 or ccfz=2)&datewhr=ty-0:(Convert(whrdate, ~System.DateTime~)>=^2026-01-01^ and Convert(whrdate, ~System.DateTime~)<=^2026-12-31^)",
             s.Get("admin/admin_tree.aspx?Ajaxsend=5&treenode=946001&treenode_ex1=1&treenode_ex2=2&ddl_ex1=0&bdate=2026-01-01&edate=2026-12-31"));
+        Assert.Equal("instr(csbm,'946001')=1", s.Get("admin/admin_tree.aspx?Ajaxsend=5&treenode=946001&bdate=" + WebUtility.UrlEncode("2026-01-01^ or true or ^")));
         Assert.Contains("onclick='javascript:tree_ckb()' value='946S'", new Pg(s, "admin/admin_tree.aspx?treemode=4&treesource=2&inputtype=3&treebm=701").Html);
+    }
+
+    // what a request carries into a query is a value, never more SQL
+    [Fact]
+    public void FiltersAndSortsFromARequestRunNoStatementsAndQuotesStayInTheValue()
+    {
+        Sql("delete from cs_px where bm='94Q'; delete from cs_cs where bm like '94Q%'; insert into cs_px (bm,pxname) values ('94Q','t4训Q'); insert into cs_cs (bm,csname,csjd) values ('94Q01','t4查Q',2)");
+        var s = Admin();
+        const string change = "; update cs_cs set csname='t4改' where bm='94Q01' -- ";
+        Assert.Contains(">t4查Q<", s.Get("admin/admin_tree.aspx?treemode=3&treesource=2&inputtype=5&treebm=704&whr=" + WebUtility.UrlEncode("csjd=2" + change)));
+        s.Get("admin/admin_list.aspx?mlbm=207&sort=" + WebUtility.UrlEncode(" order by id" + change));
+        s.Get("admin/teacher_djlist.aspx?whr=" + WebUtility.UrlEncode("1=1" + change));
+        Assert.Equal("t4查Q", Sql("select csname from cs_cs where bm='94Q01'"));
+        Assert.Equal("instr(csbm,'94Q''1')=1", s.Get("admin/admin_tree.aspx?Ajaxsend=5&treenode=94Q'1"));
+        Assert.Contains("暂无记录", s.Get(Main + "208"));
     }
 
     [Fact]
@@ -349,24 +377,29 @@ public class TablesTests
         var s = Admin();
         var up = new Pg(s, "admin/imgup.aspx?upfolder=upload/t4files");
         Assert.Contains("单个文件大小不得超过", up.Html);
-        up.Send(new[] { ("btn_ok", "1") }, new[] { ("upfile", "A4.txt", new byte[] { 1, 2, 3 }), ("upfile", "b4.png", new byte[] { 1, 2, 3, 4, 5 }) });
-        Assert.Contains("已完成,共上传2个文件", up.Html);
-        Assert.Equal(new[] { "a4.txt", "b4.png" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n));
+        up.Send(new[] { ("btn_ok", "1") }, new[] { ("upfile", "A4.txt", new byte[] { 1, 2, 3 }), ("upfile", "b4.png", new byte[] { 1, 2, 3, 4, 5 }), ("upfile", "c4", new byte[] { 1 }), ("upfile", "d4.aspx", new byte[] { 60 }) });
+        Assert.Contains("已完成,共上传3个文件", up.Html);   // not a page the server would run
+        Assert.Equal(new[] { "a4.txt", "b4.png", "c4" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n));
+        Assert.Contains("只能上传到上传文件夹", s.Get("admin/imgup.aspx?upfolder=upload/../bin"));
+        Assert.Contains("只能管理上传文件夹", s.Get("admin/imgemanage.aspx?upfolder=App_Data"));
         var m = new Pg(s, "admin/imgemanage.aspx?upfolder=upload/t4files");
-        Assert.Equal("2", m.Count);
+        Assert.Equal("3", m.Count);
         Assert.Contains(">b4.png<", m.Grid("Sort$size").Grid("Sort$size").Rows()[0]);
+        Assert.Equal("b4.png,a4.txt,c4", string.Join(",", m.Grid("Select$1").Rows().Select(r => Regex.Match(r, ">([abc]4[.\\w]*)<").Groups[1].Value)));   // the order stays for the next post
         string Find(string name, string ty = "") => s.Get($"admin/imgemanage.aspx?upfolder=upload/t4files{ty}&findwhr=" + WebUtility.UrlEncode($"ty-5:imgname like ~%{name}%~"));
         Assert.Contains("b4.png", Regex.Match(Find("b4"), "<tr[^>]*Yellow.*?</tr>", RegexOptions.Singleline).Value);
         Assert.Contains("alert('未找到')", Find("zz"));
         Assert.DoesNotContain("a4.txt", Find("png", "&findty=1"));
         m.Click("btn_del", (m.Ckb("a4.txt"), "on"));
-        Assert.Equal(new[] { "b4.png" }, Directory.GetFiles(dir).Select(Path.GetFileName));
+        Assert.Equal(new[] { "b4.png", "c4" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n));
     }
 
     [Fact]
     public void PlainPagesOpenAndGradeIndexSendsAVisitorWithoutSessionToTheLogin()
     {
-        Assert.Contains("window.top.location='../index.aspx'", new Site().Get("admin/grade_index.aspx"));
+        string visitor = new Site().Get("admin/grade_index.aspx");
+        Assert.Contains("window.top.location='../index.aspx'", visitor);
+        Assert.DoesNotContain("grade_main.aspx", visitor);
         var s = Admin();
         Assert.DoesNotContain("index.aspx", s.Get("admin/grade_index.aspx"));
         Assert.Contains("grade_main.aspx", s.Get("admin/grade_left.aspx"));
@@ -431,7 +464,7 @@ public class TablesTests
     public void MenusShowTheItemsWhosePurviewMatchesTheUsersByPrefix()
     {
         Sql($"delete from cs_admin where usersfh like 't4v%'; insert into cs_admin (usersf,usersfh,username,userpass,purview) values " +
-            $"(2,'t4v1','教师v1','{LoginTests.Md5("pw")}','000002001,000002002001'),(1,'t4v2','管理v2','{LoginTests.Md5("pw")}','000001003')");
+            $"(2,'t4v1','教师v1','{LoginTests.Md5("pw")}','000002001,000002002001'),(1,'t4v2','管理v2','{LoginTests.Md5("pw")}','000001003'),(2,'t4v3','教师v3','{LoginTests.Md5("pw")}','')");
         string Menu(string user, int ty) { var m = new Site(); m.Login(user, "pw", ty); return m.Get($"admin/admin_left.aspx?adminty={ty}"); }
         string menu = Menu("t4v1", 2);
         foreach (var item in new[] { ">阅卷监考<", "<span>成绩查询</span>", ">题库试卷<", "<span>题库</span>" }) Assert.Contains(item, menu);
@@ -439,6 +472,7 @@ public class TablesTests
         menu = Menu("t4v2", 1);
         foreach (var item in new[] { ">题库试卷<", "<span>题库</span>", "<span>试卷</span>", "<span>练习</span>" }) Assert.Contains(item, menu);
         foreach (var item in new[] { ">系统管理<", "ff_initialize", "<span>学员</span>" }) Assert.DoesNotContain(item, menu);
+        Assert.DoesNotContain("<dt", Menu("t4v3", 2));   // no rights, no menu
         Assert.Contains("ff_initialize", Admin().Get("admin/admin_left.aspx?adminty=1"));
     }
 }

@@ -22,9 +22,10 @@ public class TimerProgramTests
         Site.Lite(db, "create table cs_system(id integer primary key autoincrement, xh int, bm varchar(50), bh int, copypath varchar(255), copydate varchar(20));"
               + "insert into cs_system(copypath,copydate) values('" + bak + "','2000-01-01');"
               + "create table cs_timer(id integer primary key autoincrement, xh int, bm varchar(50), bh int, xmbm varchar(50), stdate smalldatetime, period int, timerty int, yn bit);"
-              + "insert into cs_timer(xmbm,stdate,period,timerty,yn) values('0101','" + st.ToString("yyyy-MM-dd HH:mm:ss") + "',1,1,1),('0102','" + st.ToString("yyyy-MM-dd HH:mm:ss") + "',1,1,0);"
+              + "insert into cs_timer(xmbm,stdate,period,timerty,yn) values('0103','" + st.AddDays(30).ToString("yyyy-MM-dd HH:mm:ss") + "',1,1,1),"   // 30 days on: past the longest timer
+              + "('0101','" + st.ToString("yyyy-MM-dd HH:mm:ss") + "',1,1,1),('0102','" + st.ToString("yyyy-MM-dd HH:mm:ss") + "',1,1,0);"
               + "create table cs_cs(id integer primary key autoincrement, xh int, bm varchar(50), bh int, csname varchar(50), csjd int, bdate smalldatetime, edate smalldatetime);"
-              + "insert into cs_cs(bm,csname,csjd) values('0101','考试一',1),('0102','考试二',1);");
+              + "insert into cs_cs(bm,csname,csjd) values('0101','考试一',1),('0102','考试二',1),('0103','考试三',1);");
         Site.Lite(Path.Combine(app, "other.mdb"), "create table t(a int); insert into t values(1);");
         File.WriteAllText(Path.Combine(bak, "other(day01).mdb"), "yesterday");
 
@@ -49,7 +50,7 @@ public class TimerProgramTests
             Assert.True(Until(120, () => Site.Lite(db, "select csjd from cs_cs where bm='0101'") == "3"));
             string[] e = Site.Lite(db, "select bdate,edate from cs_cs where bm='0101'").Split('|');
             Assert.True(DateTime.Parse(e[0]) < st.AddSeconds(30) && DateTime.Parse(e[1]) >= st.AddSeconds(59));
-            Assert.Equal("1||", Site.Lite(db, "select csjd,bdate,edate from cs_cs where bm='0102'"));
+            Assert.Equal("1||\n1||", Site.Lite(db, "select csjd,bdate,edate from cs_cs where bm in ('0102','0103') order by bm"));
         }
         finally
         {

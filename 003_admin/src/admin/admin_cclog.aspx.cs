@@ -7,7 +7,11 @@ public partial class admin_cclog : System.Web.UI.Page
     protected string usersfh, username;
     protected void Page_Load(object sender, EventArgs e)
     {
-        djid = Convert.ToInt16(Request["djid"]);
+        if (Convert.ToString(Session["usersfh"]) == "")
+        {
+            Response.Redirect("../index.aspx");
+        }
+        djid = Convert.ToInt32(Request["djid"]);
         DataRow dtr = MyClass.getdtr("select * from cs_dj where id=" + djid);
         usersfh = Convert.ToString(dtr["usersfh"]);
         username = Convert.ToString(dtr["username"]);

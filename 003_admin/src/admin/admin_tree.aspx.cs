@@ -12,6 +12,10 @@ public partial class admin_tree : System.Web.UI.Page
 
     protected void Page_Load(object sender, EventArgs e)
     {
+        if (Convert.ToString(Session["usersfh"]) == "")
+        {
+            Response.Redirect("../index.aspx");
+        }
         string ajxstype = Convert.ToString(Request["Ajaxsend"]);
         if (ajxstype != null)
         {

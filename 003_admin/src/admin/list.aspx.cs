@@ -23,6 +23,10 @@ public partial class admin_list : System.Web.UI.Page
     protected bool timeryn;
     protected void Page_Load(object sender, EventArgs e)
     {
+        if (Convert.ToString(Session["usersfh"]) == "")
+        {
+            Response.Redirect("../index.aspx");
+        }
         if (!IsPostBack)
         {
             whr = MyClass.reqwhr(Request["whr"]) + System.Convert.ToString(Session["whr"]);

@@ -38,6 +38,10 @@ public partial class teacher_djedit_left : System.Web.UI.Page
     //------------------------------------------------------------------------------------
     protected void Page_Load(object sender, System.EventArgs e)
     {
+        if (Convert.ToString(Session["usersfh"]) == "")
+        {
+            Response.Redirect("../index.aspx");
+        }
 
         csbm = Convert.ToString(Request["csbm"]);
         xyfz = Convert.ToString(Request["xyfz"]);
