@@ -645,6 +645,12 @@ public class DbClass : System.Web.UI.Page
         return Regex.IsMatch(sort ?? "", @"^\s*order\s+by\s+\w+(\s+(asc|desc))?(\s*,\s*\w+(\s+(asc|desc))?)*\s*$", RegexOptions.IgnoreCase) ? sort : null;
     }
 
+    //答卷是否为本人的: the sheet <id> of <djkname> (cs_dj or ff_mj) belongs to <usersfh>
+    public bool djchk(string djkname, int id, string usersfh)
+    {
+        return string.Compare(Convert.ToString(getidobj("select usersfh from " + djkname + " where id=" + id)), usersfh, true) == 0;
+    }
+
     // 上传文件夹: the full path of a folder inside the site's upload, photo, picture or images folder, else null
     public string upfolderpath(string upfolder)
     {

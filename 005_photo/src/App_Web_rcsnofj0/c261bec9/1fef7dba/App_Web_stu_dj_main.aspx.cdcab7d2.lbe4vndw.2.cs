@@ -97,7 +97,7 @@ public class stu_dj_main : System.Web.UI.Page, System.Web.SessionState.IRequires
         djkname = dttype == 1 || djkty == 1 ? "ff_mj" : "cs_dj";
         djid = Convert.ToInt32(Request["djid"]);
         //答卷只由本人作答和查看，评卷(dttype=4)只由管理员和教师
-        if (Convert.ToString(Session["usersfh"]) == "" || (djid != 0 && (dttype == 4 ? Convert.ToInt16(Session["usersf"]) == 3 : string.Compare(Convert.ToString(MyClass.getidobj("select usersfh from " + djkname + " where id=" + djid, null)), Convert.ToString(Session["usersfh"]), true) != 0)))
+        if (Convert.ToString(Session["usersfh"]) == "" || (djid != 0 && (dttype == 4 ? Convert.ToInt16(Session["usersf"]) == 3 : !MyClass.djchk(djkname, djid, Convert.ToString(Session["usersfh"])))))
         {
             Response.Redirect("../index.aspx");
         }

@@ -97,11 +97,15 @@ public partial class stu_dj_index :System.Web.UI.Page
             }
             usersfh = (Session["usersfh"] != null ? Session["usersfh"] : Request["usersfh"]).ToString();
             username = (Session["username"] != null ? Session["username"] : Request["username"]).ToString();
+            if (djid != 0 && !MyClass.djchk(djkname, djid, usersfh))
+            {
+                Response.Redirect("../index.aspx");//只打开本人的答卷
+            }
 
             if (!IsPostBack)
             {
                 int clearid = Convert.ToInt32(Request["clearid"]);
-                if (clearid > 0 && djchk(clearid))//只清除本人的答卷
+                if (clearid > 0 && MyClass.djchk(djkname, clearid, usersfh))//只清除本人的答卷
                 {
                     clear(clearid);
                     djid = clearid;
@@ -135,10 +139,6 @@ public partial class stu_dj_index :System.Web.UI.Page
                     }
                 }
 
-                if (djid != 0 && !djchk(djid))
-                {
-                    Response.Redirect("../index.aspx");//只打开本人的答卷
-                }
                 if (djid != 0)
                 {
                     sql = "Select *,cs_sj.bm as sj_bm FROM (cs_cs LEFT JOIN cs_sj on cs_cs." + (dttype == 0 ? "csjbm" : "mcjbm") + "=cs_sj.bm)  LEFT JOIN  " + djkname + " on cs_cs.bm=" + djkname + ".csbm where  " + djkname + ".id=" + djid;
@@ -252,12 +252,6 @@ public partial class stu_dj_index :System.Web.UI.Page
     private string sqlstr(string value)
     {
         return value == null ? null : (MyClass.contype == 1 ? value : value.Replace("\\", "\\\\")).Replace("'", "''");
-    }
-
-    //答卷是否为本人的
-    private bool djchk(int id)
-    {
-        return string.Compare(Convert.ToString(MyClass.getidobj("select usersfh from " + djkname + " where id=" + id, null)), usersfh, true) == 0;
     }
 
     /// <summary>
