@@ -304,16 +304,16 @@ public class DbClass : System.Web.UI.Page
 
           if ((screenwhr??"") != "")
            {
-               System.Data.DataRow[] sffdt_wresult =dt.Select(screenwhr);
+               System.Data.DataRow[] drs =dt.Select(screenwhr);
                dt1 = dt.Clone();
-               foreach (System.Data.DataRow dtr in sffdt_wresult) {  dt1.Rows.Add(dtr.ItemArray); }
+               foreach (System.Data.DataRow dtr in drs) {  dt1.Rows.Add(dtr.ItemArray); }
                dt = dt1.Copy();
            }
           if ((datewhr??"") != "")
           {
-              System.Data.DataRow[] sffdt_wresult = dt.Select(datewhr);
+              System.Data.DataRow[] drs = dt.Select(datewhr);
               dt1 = dt.Clone();
-              foreach (System.Data.DataRow dtr in sffdt_wresult) { dt1.Rows.Add(dtr.ItemArray); }
+              foreach (System.Data.DataRow dtr in drs) { dt1.Rows.Add(dtr.ItemArray); }
               dt = dt1.Copy();
           }
           if ((sort??"") != "") { System.Data.DataView myDV;myDV = dt.DefaultView; myDV.Sort = sort; dt = myDV.ToTable(); }
@@ -343,7 +343,7 @@ public class DbClass : System.Web.UI.Page
         string stdtt = "";
         string stdtz = "";
         int cont = dtr.Table.Columns.Count;
-        int CornId =0;
+        int newid =0;
         if (dtr["id"] == DBNull.Value)
         {
              stdtt = "Insert into " + tablename + "("; 
@@ -364,7 +364,7 @@ public class DbClass : System.Web.UI.Page
             stdtt = stdtt.Substring(0,stdtt.Length-1);
             stdtz = stdtz.Substring(0,stdtz.Length - 1);
             stdtt = stdtt + ")values(" + stdtz + ")";
-            CornId = runsqlInsert(stdtt, con); 
+            newid = runsqlInsert(stdtt, con); 
         }else{
             stdtt = "update " + tablename + " set ";
             for (int i = 0; i < cont; i++)
@@ -386,7 +386,7 @@ public class DbClass : System.Web.UI.Page
             runsql(stdtt, con);
         }        
         if (needconclose) { closecon(con, false); }
-        return CornId;
+        return newid;
         
     }
 
@@ -1047,13 +1047,12 @@ public class DbClass : System.Web.UI.Page
              foreach (System.Data.DataRow dtr2 in dt2.Rows)
              {
                  bmtemp=bmtemp+1;
-                 sttb=dtr2["COlUMN_NAME"].ToString().ToLower() ;
-                 int params1 = dtr2["CHARACTER_MAXIMUM_LENGTH"] != DBNull.Value ? Convert.ToInt16(dtr2["CHARACTER_MAXIMUM_LENGTH"]) : 0;
-                 int maxlen=params1;
+                 sttb=dtr2["COLUMN_NAME"].ToString().ToLower() ;
+                 int maxlen = dtr2["CHARACTER_MAXIMUM_LENGTH"] != DBNull.Value ? Convert.ToInt16(dtr2["CHARACTER_MAXIMUM_LENGTH"]) : 0;
                  p1=getid("Select id from ff_listxm where lb=3 and fbm='"+bmm+"' and tword='"+sttb +"'");
                  string sql;
                  
-                 if  (p1==0){ sql="insert into ff_listxm (lb,bh,fbm,tword,datatype,maxlen) values(3,"+ (sttb=="id"?0.1:( sttb=="xh"?0.2:(sttb=="bh"?0.3:(sttb=="bm"?0.4:bmtemp)  )  )  )  +",'"+bmm+"','" +dtr2["COlUMN_NAME"].ToString() +"',"+dtr2["DATA_TYPE"].ToString()+","+maxlen+")" ;} else{sql="update ff_listxm set datatype="+dtr2["DATA_TYPE"].ToString()+",maxlen="+maxlen+" where id="+p1;}
+                 if  (p1==0){ sql="insert into ff_listxm (lb,bh,fbm,tword,datatype,maxlen) values(3,"+ (sttb=="id"?0.1:( sttb=="xh"?0.2:(sttb=="bh"?0.3:(sttb=="bm"?0.4:bmtemp)  )  )  )  +",'"+bmm+"','" +dtr2["COLUMN_NAME"].ToString() +"',"+dtr2["DATA_TYPE"].ToString()+","+maxlen+")" ;} else{sql="update ff_listxm set datatype="+dtr2["DATA_TYPE"].ToString()+",maxlen="+maxlen+" where id="+p1;}
                  p1=runsql(sql);
              }
          }
@@ -1103,8 +1102,7 @@ public class DbClass : System.Web.UI.Page
                  if (tbb!="id" && tbb!="xh" && tbb!="bm" && tbb!="bh")
                  {
                      val=Convert.ToString(dtr["datatype"]);
-                     int params1 = dtr["maxlen"] != DBNull.Value ? Convert.ToInt16(dtr["maxlen"]) : 0;
-                     int maxlen=params1;
+                     int maxlen = dtr["maxlen"] != DBNull.Value ? Convert.ToInt16(dtr["maxlen"]) : 0;
                      if (contype == 1)
                      {
                          val= val=="2"?"smallint":val=="3"?"int":val=="5"?"Float":val=="7"?"smalldatetime":val=="11"?"bit":val=="130"?(maxlen==0?"text":"varchar("+maxlen+")"):val=="128"?"image":"varchar(50)" ;
@@ -1117,7 +1115,7 @@ public class DbClass : System.Web.UI.Page
                      }
                  }
 
-                 val=Convert.ToString (dtr["dfvalue"].ToString()); //数据内容
+                 val=dtr["dfvalue"].ToString(); //数据内容
                  if (val!="")
                  {
                      string[] dfval=val.Split(',');
@@ -1203,12 +1201,11 @@ public class DbClass : System.Web.UI.Page
                  string cols = "id,xh";
                  foreach (DataRow dtr in dt2.Rows)
                  {
-                     tbb = dtr["COlUMN_NAME"].ToString().ToLower();  //字段名
+                     tbb = dtr["COLUMN_NAME"].ToString().ToLower();  //字段名
                      if (tbb != "id" && tbb != "xh")
                      {
                          val = dtr["DATA_TYPE"].ToString();
-                         int params1 = dtr["CHARACTER_MAXIMUM_LENGTH"] != DBNull.Value ? Convert.ToInt16(dtr["CHARACTER_MAXIMUM_LENGTH"]) : 0;
-                         int maxlen = params1;
+                         int maxlen = dtr["CHARACTER_MAXIMUM_LENGTH"] != DBNull.Value ? Convert.ToInt16(dtr["CHARACTER_MAXIMUM_LENGTH"]) : 0;
                          val=val=="2"?"smallint":val=="3"?"int":val=="5"?"double":val=="7"?"datetime":val=="11"?"tinyint(1)":val=="130"?(maxlen==0?"longtext":"varchar("+maxlen+")"):val=="128"?"longblob":"varchar(50)" ;
                          cmdMysql.CommandText = "Alter table " + tb + " add column " + tbb + " " + val;
                          cmdMysql.ExecuteNonQuery();
@@ -1221,11 +1218,11 @@ public class DbClass : System.Web.UI.Page
                  DataTable dt21 = new DataTable();
                  odap = new OleDbDataAdapter("select " + cols + " from " + tb + " order by id", conAccess);
                  odap.Fill(dt21);
-                 foreach (DataRow  drdrrr in dt21.Rows)
+                 foreach (DataRow  srcdr in dt21.Rows)
                  {
-                     cmdMysql.CommandText = "insert into " + tb + " (id,xh) values (" + drdrrr["id"] + ",0)";
+                     cmdMysql.CommandText = "insert into " + tb + " (id,xh) values (" + srcdr["id"] + ",0)";
                     cmdMysql.ExecuteNonQuery();
-                    myda = new MySqlDataAdapter("select " + cols + " from " + tb + " where id=" + drdrrr["id"], conMysql);
+                    myda = new MySqlDataAdapter("select " + cols + " from " + tb + " where id=" + srcdr["id"], conMysql);
                     MySqlCommandBuilder cmdb = new MySqlCommandBuilder(myda);
                     DataTable dt3 = new DataTable();  
                     myda.Fill(dt3);
@@ -1233,17 +1230,17 @@ public class DbClass : System.Web.UI.Page
                      //遍历当前行的所有列
                     foreach (DataRow  drr in dt2.Rows)
                     {
-                        tbb=drr["COlUMN_NAME"].ToString().ToLower();//值
-                        if (tbb != "id" && drdrrr[tbb]!=DBNull .Value)
+                        tbb=drr["COLUMN_NAME"].ToString().ToLower();//值
+                        if (tbb != "id" && srcdr[tbb]!=DBNull .Value)
                         {
                             val = drr["DATA_TYPE"].ToString();  //字段类型
                             if (val == "7")
                             {
-                                dr1[tbb] = new MySqlDateTime ( Convert.ToDateTime (( drdrrr[tbb])));
+                                dr1[tbb] = new MySqlDateTime ( Convert.ToDateTime (( srcdr[tbb])));
                             }
                             else
                             {
-                                dr1[tbb] = drdrrr[tbb] ;
+                                dr1[tbb] = srcdr[tbb] ;
                             }
                         }
                     }
@@ -1291,19 +1288,18 @@ public class DbClass : System.Web.UI.Page
 
                 cmdAccess.CommandText = "alter table " +tb+" ADD Constraint  PrimaryKey primary key(id)";cmdAccess.ExecuteNonQuery();
                 DataTable dt2 = new DataTable();
-                string sADOX="select * from information_schema.columns where table_name='" + tb + "'";
-                myda = new MySqlDataAdapter(sADOX, conMysql);//表名
+                sql="select * from information_schema.columns where table_name='" + tb + "'";
+                myda = new MySqlDataAdapter(sql, conMysql);//表名
                 myda.Fill(dt2);
                 dt2.DefaultView.Sort="ORDINAL_POSITION";dt2=dt2.DefaultView.ToTable();
                  string cols = "id,xh";
                  foreach (System.Data.DataRow dtr in dt2.Rows)
                  {
-                     tbb = dtr["COlUMN_NAME"].ToString().ToLower();  //字段名
+                     tbb = dtr["COLUMN_NAME"].ToString().ToLower();  //字段名
                      if (tbb != "id" && tbb != "xh")
                      {
                          val = dtr["DATA_TYPE"].ToString();
-                         int params1 = val == "varchar" && dtr["CHARACTER_MAXIMUM_LENGTH"] != DBNull.Value ? Convert.ToInt16(dtr["CHARACTER_MAXIMUM_LENGTH"]) : 0;
-                         int maxlen = params1;
+                         int maxlen = val == "varchar" && dtr["CHARACTER_MAXIMUM_LENGTH"] != DBNull.Value ? Convert.ToInt16(dtr["CHARACTER_MAXIMUM_LENGTH"]) : 0;
                          val=val=="double"?"Float":val=="datetime"?"smalldatetime":val=="tinyint"?"bit":val=="varchar"?(maxlen==0?"text":"varchar("+maxlen+")"):val=="longblob"?"image":val;
                          cmdAccess.CommandText = "Alter table " + tb + " add column " + tbb + " " + val;
                          cmdAccess.ExecuteNonQuery();
@@ -1314,12 +1310,12 @@ public class DbClass : System.Web.UI.Page
                  DataTable dt21 = new DataTable();
                  myda = new MySqlDataAdapter("select " + cols + " from " + tb + " order by id",conMysql);
                  myda.Fill(dt21);
-                 foreach (System.Data.DataRow drdrrr in dt21.Rows)
+                 foreach (System.Data.DataRow srcdr in dt21.Rows)
                  {
-                     cmdAccess.CommandText = "insert into " + tb + " (id,xh) values (" + drdrrr["id"] + ",0)";
+                     cmdAccess.CommandText = "insert into " + tb + " (id,xh) values (" + srcdr["id"] + ",0)";
                      cmdAccess.ExecuteNonQuery();
                      
-                     odap = new OleDbDataAdapter("select " + cols + " from " + tb + " where id=" + drdrrr["id"], conAccess);
+                     odap = new OleDbDataAdapter("select " + cols + " from " + tb + " where id=" + srcdr["id"], conAccess);
                      OleDbCommandBuilder cmdb = new OleDbCommandBuilder(odap);  
                      DataTable dt3 = new DataTable(); 
                      odap.Fill(dt3);
@@ -1327,17 +1323,17 @@ public class DbClass : System.Web.UI.Page
                      //遍历当前行的所有列
                      foreach (DataRow drr in dt2.Rows)
                      {
-                         tbb = drr["COlUMN_NAME"].ToString().ToLower();//值
-                         if (tbb != "id" && drdrrr[tbb]!=DBNull .Value)
+                         tbb = drr["COLUMN_NAME"].ToString().ToLower();//值
+                         if (tbb != "id" && srcdr[tbb]!=DBNull .Value)
                          {
                              val = drr["DATA_TYPE"].ToString();  //字段类型
                              if (val == "7")
                              {
-                                 dr1[tbb] = drdrrr[tbb];
+                                 dr1[tbb] = srcdr[tbb];
                              }
                              else
                              {
-                                 dr1[tbb] = drdrrr[tbb];
+                                 dr1[tbb] = srcdr[tbb];
                              }
                          }
                      }
@@ -1416,19 +1412,19 @@ public class DbClass : System.Web.UI.Page
     //根据cs_xy表将cs_dj表中的xyid、xyfz、xyxh初始化
     public void xyidtodj()
     {
-        string ssss;
+        string sql;
         DataTable dtq, dtq2;
         if (contype == 1)
         {
-            ssss="select cs_dj.id,cs_xy.id as xyid,cs_xy.xyfz,cs_xy.xyxh from ((cs_xy INNER JOIN cs_px on ','+cs_xy.csbm+',' like '%,'+cs_px.bm+',%') INNER JOIN cs_cs on cs_cs.bm like cs_px.bm+'%') INNER JOIN cs_dj on cs_dj.usersfh=cs_xy.usersfh where cs_dj.csbm=cs_cs.bm";
-            dtq=getdt(ssss);
-            ssss="select cs_dj.id,cs_xy.id as xyid,cs_xy.xyfz,cs_xy.xyxh from (cs_xy INNER JOIN cs_cs on ','+ cs_xy.csbm+',' like '%,'+cs_cs.bm+',%') INNER JOIN cs_dj on cs_dj.usersfh=cs_xy.usersfh where cs_dj.csbm=cs_cs.bm";
-            dtq2=getdt(ssss);
+            sql="select cs_dj.id,cs_xy.id as xyid,cs_xy.xyfz,cs_xy.xyxh from ((cs_xy INNER JOIN cs_px on ','+cs_xy.csbm+',' like '%,'+cs_px.bm+',%') INNER JOIN cs_cs on cs_cs.bm like cs_px.bm+'%') INNER JOIN cs_dj on cs_dj.usersfh=cs_xy.usersfh where cs_dj.csbm=cs_cs.bm";
+            dtq=getdt(sql);
+            sql="select cs_dj.id,cs_xy.id as xyid,cs_xy.xyfz,cs_xy.xyxh from (cs_xy INNER JOIN cs_cs on ','+ cs_xy.csbm+',' like '%,'+cs_cs.bm+',%') INNER JOIN cs_dj on cs_dj.usersfh=cs_xy.usersfh where cs_dj.csbm=cs_cs.bm";
+            dtq2=getdt(sql);
         }else{
-            ssss="select cs_dj.id,cs_xy.id as xyid,cs_xy.xyfz,cs_xy.xyxh from ((cs_xy INNER JOIN cs_px on CONCAT(',',cs_xy.csbm,',') like CONCAT('%,',cs_px.bm,',%')) INNER JOIN cs_cs on cs_cs.bm like CONCAT(cs_px.bm,'%')) INNER JOIN cs_dj on cs_dj.usersfh=cs_xy.usersfh where cs_dj.csbm=cs_cs.bm";
-            dtq=getdt(ssss);
-            ssss="select cs_dj.id,cs_xy.id as xyid,cs_xy.xyfz,cs_xy.xyxh from (cs_xy INNER JOIN cs_cs on CONCAT(',', cs_xy.csbm,',') like CONCAT('%,',cs_cs.bm,',%')) INNER JOIN cs_dj on cs_dj.usersfh=cs_xy.usersfh where cs_dj.csbm=cs_cs.bm";
-            dtq2=getdt(ssss);
+            sql="select cs_dj.id,cs_xy.id as xyid,cs_xy.xyfz,cs_xy.xyxh from ((cs_xy INNER JOIN cs_px on CONCAT(',',cs_xy.csbm,',') like CONCAT('%,',cs_px.bm,',%')) INNER JOIN cs_cs on cs_cs.bm like CONCAT(cs_px.bm,'%')) INNER JOIN cs_dj on cs_dj.usersfh=cs_xy.usersfh where cs_dj.csbm=cs_cs.bm";
+            dtq=getdt(sql);
+            sql="select cs_dj.id,cs_xy.id as xyid,cs_xy.xyfz,cs_xy.xyxh from (cs_xy INNER JOIN cs_cs on CONCAT(',', cs_xy.csbm,',') like CONCAT('%,',cs_cs.bm,',%')) INNER JOIN cs_dj on cs_dj.usersfh=cs_xy.usersfh where cs_dj.csbm=cs_cs.bm";
+            dtq2=getdt(sql);
         }
           
         foreach (System.Data. DataRow dtr in dtq2.Rows)
@@ -1438,17 +1434,17 @@ public class DbClass : System.Web.UI.Page
      
         object con=getcon(false);
         foreach (System.Data.DataRow dtr in dtq.Rows){          
-           ssss="update cs_dj set xyid="+dtr["xyid"]
+           sql="update cs_dj set xyid="+dtr["xyid"]
                 +",xyfz="+(dtr["xyfz"] == DBNull.Value? "null" : dtr["xyfz"])
                 +",xyxh="+(dtr["xyxh"] == DBNull.Value? "null" : dtr["xyxh"])
                 +" where id="+dtr["id"];
               
           if (contype == 1)
           {
-              OleDbCommand cmd=new OleDbCommand(ssss,(OleDbConnection)con);
+              OleDbCommand cmd=new OleDbCommand(sql,(OleDbConnection)con);
               cmd.ExecuteNonQuery();
           }else{
-             MySqlCommand cmd=new MySqlCommand(ssss,(MySqlConnection)con);
+             MySqlCommand cmd=new MySqlCommand(sql,(MySqlConnection)con);
               cmd.ExecuteNonQuery();
           }
         }
