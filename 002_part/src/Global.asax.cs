@@ -4,7 +4,6 @@ using System.Timers;
 
 namespace ASP
 {
-    [System.Runtime.CompilerServices.CompilerGlobalScope]
     public class global_asax : HttpApplication
     {
         DbClass MyClass => new DbClass();
