@@ -132,7 +132,7 @@ public partial class admin_find : System.Web.UI.Page
                 nrow[1] = "<未选择>";
                 dtbnm.Rows.InsertAt(nrow, 0);
 
-                tf.ItemTemplate = new DTT_B(1, xm, null
+                tf.ItemTemplate = new FindTextTemplate(1, xm, null
                              , dtbnm, 0, null);
                 DetailsView1.Fields.Add(tf);
             }
@@ -167,7 +167,7 @@ public partial class admin_find : System.Web.UI.Page
                 nrow[1] = "<未选择>";
                 dtbnm.Rows.InsertAt(nrow, 0);
 
-                tf.ItemTemplate = new DTT_B(1, xm, null
+                tf.ItemTemplate = new FindTextTemplate(1, xm, null
                              , dtbnm, 0, null);
                 DetailsView1.Fields.Add(tf);
             }

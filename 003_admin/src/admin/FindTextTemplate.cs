@@ -2,7 +2,7 @@ using System.Data;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-public class DTT_B : ITemplate
+public class FindTextTemplate : ITemplate
 {
     private string cId;
     private string comstr;
@@ -11,7 +11,7 @@ public class DTT_B : ITemplate
     private int ddlindex;
     private DataTable ddldt;
 
-    public DTT_B(int type, string controlId, object nr, DataTable ddl_dt, int ddl_index, string com_str)
+    public FindTextTemplate(int type, string controlId, object nr, DataTable ddl_dt, int ddl_index, string com_str)
     {
         templateType = type;
         inputnr = nr;
