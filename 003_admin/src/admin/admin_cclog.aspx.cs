@@ -16,10 +16,10 @@ public partial class admin_cclog : System.Web.UI.Page
         usersfh = Convert.ToString(dtr["usersfh"]);
         username = Convert.ToString(dtr["username"]);
  
-        string ajxstype = Convert.ToString(Request["Ajaxsend"]);
-        if (ajxstype != null)
+        string ajaxsend = Convert.ToString(Request["Ajaxsend"]);
+        if (ajaxsend != null)
         {
-           switch (ajxstype) {
+           switch (ajaxsend) {
                  case "dj_cclog":
                        dj_cclog(djid);
                        Response.Write("ok,已保存");

@@ -108,7 +108,7 @@ public partial class admin_find : System.Web.UI.Page
             dt_main.Columns.Add(xm);
             string fieldHeader = dtr["TITLE"].ToString();
             datatype = System.Convert.ToInt16(dtr["datatype"]);
-            if (datatype == 0x0B)
+            if (datatype == 11)
             {
                 TemplateField tf = new TemplateField();
                 tf.HeaderText = fieldHeader;
@@ -202,7 +202,7 @@ public partial class admin_find : System.Web.UI.Page
         {
             xm = dtr["TWORD"].ToString();
             datatype = System.Convert.ToInt16(dtr["datatype"]);
-            if (datatype == 0x0B)
+            if (datatype == 11)
             {
                 dvxm = "DetailsView1$" + xm;
                 str = System.Convert.ToString(Request[dvxm]) + "";
@@ -229,7 +229,7 @@ public partial class admin_find : System.Web.UI.Page
                 str = System.Convert.ToString(Request[dvxm]) + "";
                 if (str != "")
                 {
-                    whr += datatype == 0x07 && MyClass.contype == 2 ? (whr != "" ? " and " : "") + xm + "=" + new MySqlDateTime(str) : (whr != "" ? " and " : "") + xm + "=" + findval(str);
+                    whr += datatype == 7 && MyClass.contype == 2 ? (whr != "" ? " and " : "") + xm + "=" + new MySqlDateTime(str) : (whr != "" ? " and " : "") + xm + "=" + findval(str);
 
                 }
 

@@ -238,7 +238,7 @@ public partial class admin_left : System.Web.UI.Page
         {
             foreach (var s2 in array2)
             {
-                if (s2.ToString().IndexOf(s1)==0)
+                if (s2.IndexOf(s1)==0)
                 {
                     return true;
                 }

@@ -271,7 +271,6 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
                         }
                         else
                         {
-                            string xxx = dt_main.Rows[index][tword].ToString();
                             lbh = Convert.ToInt16(dt_main.Rows[index][tword]);
                         }
                     }
@@ -284,18 +283,18 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
                 {
                     TemplateField tf2 = new TemplateField();
                     tf2.HeaderText = title;
-                    string ssss = (index == -1 || dt_main.Rows.Count==0 || dt_main.Rows[index][tword] == DBNull.Value ? "" : dt_main.Rows[index][tword].ToString());
-                    string ldydtr = MyClass.getidobj("select parameterval from ff_listxm where bm='"+dtr["parameterval"].ToString()+"'", null).ToString() + "&inputtype=3&treebm=" + dtr["parameterval"].ToString();
+                    string val = (index == -1 || dt_main.Rows.Count==0 || dt_main.Rows[index][tword] == DBNull.Value ? "" : dt_main.Rows[index][tword].ToString());
+                    string treeurl = MyClass.getidobj("select parameterval from ff_listxm where bm='"+dtr["parameterval"].ToString()+"'", null).ToString() + "&inputtype=3&treebm=" + dtr["parameterval"].ToString();
                     tf2.ItemTemplate = new DetailsTextTemplate(Convert.ToInt16(dtr["parameterty"])
-                             , tword, ssss,  null, 0, ldydtr);
+                             , tword, val,  null, 0, treeurl);
                     DetailsView1.Fields.Add(tf2);
                 }
                 else if (Convert.ToInt16(dtr["parameterty"]) > 2 && Convert.ToInt16(dtr["parameterty"]) <= 8)
                 {
                     TemplateField tf2 = new TemplateField();
                     tf2.HeaderText = title;
-                    string ssss = (index == -1 || dt_main.Rows.Count == 0 || dt_main.Rows[index][tword] == DBNull.Value ? "" : dt_main.Rows[index][tword].ToString());
-                   tf2.ItemTemplate = new DetailsTextTemplate(Convert.ToInt16(dtr["parameterty"]), tword, ssss,null,0,null);
+                    string val = (index == -1 || dt_main.Rows.Count == 0 || dt_main.Rows[index][tword] == DBNull.Value ? "" : dt_main.Rows[index][tword].ToString());
+                   tf2.ItemTemplate = new DetailsTextTemplate(Convert.ToInt16(dtr["parameterty"]), tword, val,null,0,null);
                     DetailsView1.Fields.Add(tf2);
                 }
             }
@@ -303,13 +302,12 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
             {
                 TemplateField tf2 = new TemplateField();
                 tf2.HeaderText = title;
-                string ssss = (index == -1 || dt_main.Rows.Count == 0 || dt_main.Rows[index][tword] == DBNull.Value ? "" : dt_main.Rows[index][tword].ToString());
-                tf2.ItemTemplate = new DetailsTextTemplate(0, tword, ssss, null, 0, null);
+                string val = (index == -1 || dt_main.Rows.Count == 0 || dt_main.Rows[index][tword] == DBNull.Value ? "" : dt_main.Rows[index][tword].ToString());
+                tf2.ItemTemplate = new DetailsTextTemplate(0, tword, val, null, 0, null);
                 DetailsView1.Fields.Add(tf2);
             }
 
         }  
-        string xx = ViewState["mode"].ToString();
     }
     private void DetailsView1_Bing(int index = -1)
     {
@@ -621,7 +619,7 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
 
         }
     }
-    #endregion 5
+    #endregion
 
     #region 绑定数据
     public DataTable getdt()

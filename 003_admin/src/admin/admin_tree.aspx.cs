@@ -16,10 +16,10 @@ public partial class admin_tree : System.Web.UI.Page
         {
             Response.Redirect("../index.aspx");
         }
-        string ajxstype = Convert.ToString(Request["Ajaxsend"]);
-        if (ajxstype != null)
+        string ajaxsend = Convert.ToString(Request["Ajaxsend"]);
+        if (ajaxsend != null)
         {
-           switch (ajxstype) {
+           switch (ajaxsend) {
                  case "5":
                        Response.Write(getwhr());
                        break;
@@ -176,14 +176,14 @@ public partial class admin_tree : System.Web.UI.Page
     {
         string nm = Request["addnode"].ToString();
         string sel = Request["treenode"].ToString();
-        string yjid_no = dtr["TWORD"].ToString();
+        string tbname = dtr["TWORD"].ToString();
         if (MyClass.contype == 1)
         {
-            sql = "Select top 1 bm from " + yjid_no + " where bm like '" + sqlstr(sel) + "%' and len(bm)=" + (sel.Length + 3) + " order by bm desc";
+            sql = "Select top 1 bm from " + tbname + " where bm like '" + sqlstr(sel) + "%' and len(bm)=" + (sel.Length + 3) + " order by bm desc";
         }
         else
         {
-            sql = "Select bm from " + yjid_no + " where bm like '" + sqlstr(sel) + "%' and length(bm)=" + (sel.Length + 3) + " order by bm desc limit 0,1";
+            sql = "Select bm from " + tbname + " where bm like '" + sqlstr(sel) + "%' and length(bm)=" + (sel.Length + 3) + " order by bm desc limit 0,1";
         }
         object id = MyClass.getidobj(sql);
         string Newbm;
@@ -201,7 +201,7 @@ public partial class admin_tree : System.Web.UI.Page
     protected void del_treend(object sender, System.Web.UI.WebControls.CommandEventArgs e)
     {
         string sel = Request["treenode"].ToString();
-        string yjid_no = dtr["TWORD"].ToString();
+        string tbname = dtr["TWORD"].ToString();
         for (int i = dt_tree.Rows.Count - 1; i >= 0; i--)
         {
             dtr = dt_tree.Rows[i];
@@ -210,7 +210,7 @@ public partial class admin_tree : System.Web.UI.Page
                 dt_tree.Rows.RemoveAt(i);
             }
         }
-        MyClass.runsql("DELETE FROM " + yjid_no + " WHERE bm='" + sqlstr(sel) + "'");
+        MyClass.runsql("DELETE FROM " + tbname + " WHERE bm='" + sqlstr(sel) + "'");
         Treemk();
         TreeView1.ExpandAll();
     }

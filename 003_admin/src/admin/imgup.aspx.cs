@@ -17,7 +17,7 @@ public partial class imgup : System.Web.UI.Page
         {
             Response.Redirect("../index.aspx");
         }
-        string ajxstype = Convert.ToString(Request["Ajaxsend"]);
+        string ajaxsend = Convert.ToString(Request["Ajaxsend"]);
         upfolder = (Request["upfolder"] == null) ? "upload" : Convert.ToString(Request["upfolder"]);
         if (MyClass.upfolderpath(upfolder) == null)
         {
@@ -25,7 +25,7 @@ public partial class imgup : System.Web.UI.Page
             Response.End();
         }
         Session["upfolder"] = upfolder;
-        if (ajxstype != null && ajxstype == "loadallmb")
+        if (ajaxsend != null && ajaxsend == "loadallmb")
         {
             loadallmb(); 
             Response.End();

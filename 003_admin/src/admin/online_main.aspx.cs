@@ -38,16 +38,16 @@ public partial class online_main : System.Web.UI.Page
         {
             Response.Redirect("../index.aspx");
         }
-        string qsztxx = Convert.ToString(Request["Ajaxsend"]);
-        if (qsztxx != null)
+        string ajaxsend = Convert.ToString(Request["Ajaxsend"]);
+        if (ajaxsend != null)
         {
-            if (qsztxx == "dj_handin")
+            if (ajaxsend == "dj_handin")
             {
                 dj_handin();
                 Response.Write("已完成");
                 Response.End();
             }
-            if (qsztxx == "putparameter")
+            if (ajaxsend == "putparameter")
             {
                 Session["mainsql"] = Convert.ToString(this.ViewState["mainsql"]);
                 Session["whr"] = Convert.ToString(this.ViewState["whr"]);
@@ -98,9 +98,9 @@ public partial class online_main : System.Web.UI.Page
         dt_xm = MyClass.getdt("Select * from ff_listxm where lb=3 and listxm=1 and instr(fbm,'" + mlbm + "')>0 order by BH");
 
         dt_main = getdt();
-        if (qsztxx != null)
+        if (ajaxsend != null)
         {
-            if (qsztxx == "GridView1_Savedate")
+            if (ajaxsend == "GridView1_Savedate")
             {
                 GridView1_Savedate();
                 Response.End();
@@ -138,10 +138,10 @@ public partial class online_main : System.Web.UI.Page
             {
                 if (MyClass.contype == 1)
                 {
-                    string qsztxx1 = "Select cs_xy.id as id,cs_xy.xh as xh,cs_xy.username as username,cs_xy.usersfh as usersfh,gzdw,cs_cs.bm as csbm,cs_xy.xyfz as xyfz ,cs_xy.xyxh as xyxh FROM  ((cs_xy INNER JOIN cs_px on ','+cs_xy.csbm+',' like '%,'+cs_px.bm+',%') INNER JOIN cs_cs on cs_cs.bm like cs_px.bm+'%') INNER JOIN cs_student on cs_xy.usersfh=cs_student.usersfh where (cs_student.regtype is null or cs_student.regtype<>1) " + ((whr ?? "") == "" ? "" : " and " + whr.Replace("csbm", "cs_cs.bm"));
-                    string qsztxx2 = "Select cs_xy.id as id,cs_xy.xh as xh,cs_xy.username as username,cs_xy.usersfh as usersfh,gzdw,cs_cs.bm as csbm,cs_xy.xyfz as xyfz ,cs_xy.xyxh as xyxh FROM  (cs_xy INNER JOIN cs_cs on ','+ cs_xy.csbm+',' like '%,'+cs_cs.bm+',%') INNER JOIN cs_student on cs_xy.usersfh=cs_student.usersfh  where (cs_student.regtype is null or cs_student.regtype<>1) " + ((whr ?? "") == "" ? "" : " and " + whr.Replace("csbm", "cs_cs.bm"));
+                    string mainsql1 = "Select cs_xy.id as id,cs_xy.xh as xh,cs_xy.username as username,cs_xy.usersfh as usersfh,gzdw,cs_cs.bm as csbm,cs_xy.xyfz as xyfz ,cs_xy.xyxh as xyxh FROM  ((cs_xy INNER JOIN cs_px on ','+cs_xy.csbm+',' like '%,'+cs_px.bm+',%') INNER JOIN cs_cs on cs_cs.bm like cs_px.bm+'%') INNER JOIN cs_student on cs_xy.usersfh=cs_student.usersfh where (cs_student.regtype is null or cs_student.regtype<>1) " + ((whr ?? "") == "" ? "" : " and " + whr.Replace("csbm", "cs_cs.bm"));
+                    string mainsql2 = "Select cs_xy.id as id,cs_xy.xh as xh,cs_xy.username as username,cs_xy.usersfh as usersfh,gzdw,cs_cs.bm as csbm,cs_xy.xyfz as xyfz ,cs_xy.xyxh as xyxh FROM  (cs_xy INNER JOIN cs_cs on ','+ cs_xy.csbm+',' like '%,'+cs_cs.bm+',%') INNER JOIN cs_student on cs_xy.usersfh=cs_student.usersfh  where (cs_student.regtype is null or cs_student.regtype<>1) " + ((whr ?? "") == "" ? "" : " and " + whr.Replace("csbm", "cs_cs.bm"));
 
-                    mainsql = qsztxx1 + " union " + qsztxx2; ;
+                    mainsql = mainsql1 + " union " + mainsql2; ;
 
                 }
                 else

@@ -65,7 +65,7 @@ public partial class teacher_djedit_left : System.Web.UI.Page
     {
         this.dt_main = MyClass.getdt("Select * from cs_dj " + (whr == "" ? "" : " where " + whr) + " order by xyxh");
 
-        //考试结束时间む----------
+        //考试结束时间----------
         DataRow dr = MyClass.getdtr("Select *,cs_sj.bm as sjbm FROM cs_cs LEFT JOIN cs_sj on cs_cs.csjbm=cs_sj.bm where cs_cs.bm='" + MySqlHelper.EscapeString(csbm ?? "") + "'");
         //---------
         DataTable dt_fz = MyClass.getdt("Select bh,pfbz FROM cs_tx where " + (dr["pfbzm"] == DBNull.Value ? "lbm is null" : "lbm='" + dr["pfbzm"].ToString() + "'"));//题型分值
