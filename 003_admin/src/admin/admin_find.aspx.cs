@@ -23,24 +23,24 @@ public partial class admin_find : System.Web.UI.Page
     protected bool timeryn;
     protected void Page_Load(object sender, EventArgs e)
     {
-        if (System.Convert.ToString(Session["usersfh"]) == "")
+        if (Convert.ToString(Session["usersfh"]) == "")
         {
             Response.Redirect("../index.aspx");
         }
-        string ajaxsend = System.Convert.ToString(Request["Ajaxsend"]);
-        smty = System.Convert.ToInt16(Request["smty"]);
-        xmstr = System.Convert.ToString(Request["xmstr"]);
+        string ajaxsend = Convert.ToString(Request["Ajaxsend"]);
+        smty = Convert.ToInt16(Request["smty"]);
+        xmstr = Convert.ToString(Request["xmstr"]);
         if (xmstr != null)
         {
 
             dt_xm = getxmdt();
-            oldurl = System.Convert.ToString(Request["oldurl"]);
+            oldurl = Convert.ToString(Request["oldurl"]);
             if (!System.Text.RegularExpressions.Regex.IsMatch(oldurl ?? "", @"^[\w/.]+\.aspx(\?[\w=&]*)?$")) oldurl = "admin_main.aspx";
         }
         else
         {
 
-            mlbm = System.Convert.ToString(Request["mlbm"]);
+            mlbm = Convert.ToString(Request["mlbm"]);
 
             oldurl = mlbm == "004" ? "online_main.aspx" : "admin_main.aspx";
 
@@ -68,7 +68,7 @@ public partial class admin_find : System.Web.UI.Page
     //查找值: text between ~ ~ (the filter's quotes), any other type a number
     private string findval(string s)
     {
-        return datatype == 130 ? "~" + s.Replace("'", "''").Replace("~", "~~") + "~" : System.Convert.ToDouble(s).ToString();
+        return datatype == 130 ? "~" + s.Replace("'", "''").Replace("~", "~~") + "~" : Convert.ToDouble(s).ToString();
     }
 
     public DataTable getxmdt()
@@ -107,7 +107,7 @@ public partial class admin_find : System.Web.UI.Page
             string xm = dtr["TWORD"].ToString();
             dt_main.Columns.Add(xm);
             string fieldHeader = dtr["TITLE"].ToString();
-            datatype = System.Convert.ToInt16(dtr["datatype"]);
+            datatype = Convert.ToInt16(dtr["datatype"]);
             if (datatype == 11)
             {
                 TemplateField tf = new TemplateField();
@@ -136,7 +136,7 @@ public partial class admin_find : System.Web.UI.Page
                              , dtbnm, 0, null);
                 DetailsView1.Fields.Add(tf);
             }
-            else if (dtr["parameterty"] != DBNull.Value && System.Convert.ToInt16(dtr["parameterty"]) == 1)
+            else if (dtr["parameterty"] != DBNull.Value && Convert.ToInt16(dtr["parameterty"]) == 1)
             {
                 TemplateField tf = new TemplateField();
                 tf.HeaderText = fieldHeader;
@@ -151,7 +151,7 @@ public partial class admin_find : System.Web.UI.Page
                 }
                 else
                 {
-                    ArrayList aarr = System.Collections.ArrayList.Adapter(str.Split(','));
+                    ArrayList aarr = ArrayList.Adapter(str.Split(','));
                     dtbnm.Columns.Add("id");
                     dtbnm.Columns.Add("name");
                     for (i = 0; i < aarr.Count; i++)
@@ -201,21 +201,21 @@ public partial class admin_find : System.Web.UI.Page
         foreach (DataRow dtr in dt_xm.Rows)
         {
             xm = dtr["TWORD"].ToString();
-            datatype = System.Convert.ToInt16(dtr["datatype"]);
+            datatype = Convert.ToInt16(dtr["datatype"]);
             if (datatype == 11)
             {
                 dvxm = "DetailsView1$" + xm;
-                str = System.Convert.ToString(Request[dvxm]) + "";
+                str = Convert.ToString(Request[dvxm]) + "";
                 if (str != "")
                 {
                     whr += (whr != "" ? " and " : "") + xm + "=" + (str == "1" ? "true" : "false");
                 }
 
             }
-            else if (dtr["parameterty"] != DBNull.Value && System.Convert.ToInt16(dtr["parameterty"]) == 1)
+            else if (dtr["parameterty"] != DBNull.Value && Convert.ToInt16(dtr["parameterty"]) == 1)
             {
                 dvxm = "DetailsView1$" + xm;
-                str = System.Convert.ToString(Request[dvxm]) + "";
+                str = Convert.ToString(Request[dvxm]) + "";
                 if (str != "")
                 {
                     whr += (whr != "" ? " and " : "") + xm + "=" + findval(str);
@@ -226,7 +226,7 @@ public partial class admin_find : System.Web.UI.Page
             {
                 j++;
                 dvxm = "DetailsView1$ctl" + string.Format("{0:D2}", j);
-                str = System.Convert.ToString(Request[dvxm]) + "";
+                str = Convert.ToString(Request[dvxm]) + "";
                 if (str != "")
                 {
                     whr += datatype == 7 && MyClass.contype == 2 ? (whr != "" ? " and " : "") + xm + "=" + new MySqlDateTime(str) : (whr != "" ? " and " : "") + xm + "=" + findval(str);
@@ -249,18 +249,18 @@ public partial class admin_find : System.Web.UI.Page
             }
             else
             {
-                string mainsql = System.Convert.ToString(Session["mainsql"]);
-                string addwhr = System.Convert.ToString(Session["whr"]);
-                string screenwhr = System.Convert.ToString(Session["screenwhr"]);
-                string datewhr = System.Convert.ToString(Session["datewhr"]);
-                string sort = System.Convert.ToString(Session["sort"]);
+                string mainsql = Convert.ToString(Session["mainsql"]);
+                string addwhr = Convert.ToString(Session["whr"]);
+                string screenwhr = Convert.ToString(Session["screenwhr"]);
+                string datewhr = Convert.ToString(Session["datewhr"]);
+                string sort = Convert.ToString(Session["sort"]);
 
                 whr = MyClass.getnormalwhr("ty-0:" + whr);
                 Session["findwhr"] = whr;
 
                 DataTable maindt = MyClass.getmaindt(mainsql, addwhr, screenwhr, datewhr, sort);
                 DataRow[] dr = maindt.Select(whr);
-                int findty = System.Convert.ToInt16(Request["findty"]);
+                int findty = Convert.ToInt16(Request["findty"]);
                 if (dr.Length > 0)
                 {
                     findindex = ViewState["findindex"] == null ? 0 : (int)ViewState["findindex"] + 1;

@@ -29,13 +29,13 @@ public partial class admin_list : System.Web.UI.Page
         }
         if (!IsPostBack)
         {
-            whr = MyClass.reqwhr(Request["whr"]) + System.Convert.ToString(Session["whr"]);
+            whr = MyClass.reqwhr(Request["whr"]) + Convert.ToString(Session["whr"]);
             if (whr != "")
             {
                 whr = MyClass.getnormalwhr(whr);
             }
             ViewState["whr"] = whr;
-            defaultset = System.Convert.ToString(Session["defaultset"]);
+            defaultset = Convert.ToString(Session["defaultset"]);
             ViewState["defaultset"] = defaultset;
 
             //重要,刷新后不再执行 
@@ -44,22 +44,20 @@ public partial class admin_list : System.Web.UI.Page
         }
         else
         {
-            whr = System.Convert.ToString(ViewState["whr"]);
-            defaultset = System.Convert.ToString(ViewState["defaultset"]);
+            whr = Convert.ToString(ViewState["whr"]);
+            defaultset = Convert.ToString(ViewState["defaultset"]);
         }
-        int Headertype;
         if (Request["Headertype"] != null)
         {
-            Headertype = System.Convert.ToInt16(Request["Headertype"]);
+            Headertype = Convert.ToInt16(Request["Headertype"]);
         }
         else
         {
             Headertype = 1;
         }
-        this.Headertype = Headertype;
 
         sort = MyClass.reqsort(Request["sort"]);
-        mlbm = System.Convert.ToString(Request["mlbm"]);
+        mlbm = Convert.ToString(Request["mlbm"]);
         dtr = MyClass.getdtr("Select * from ff_listxm where lb<=2 and bm='" + sqlstr(mlbm) + "'");
         string showtype = dtr["TWORD"] + "";
         if ((sort == null) && (dtr["orderby"] != DBNull.Value))
@@ -85,8 +83,8 @@ public partial class admin_list : System.Web.UI.Page
         {
 
 
-            scrollTop = System.Convert.ToString(Request["scrollTop"]);
-            smty = System.Convert.ToString(Request["smt"]) + "";
+            scrollTop = Convert.ToString(Request["scrollTop"]);
+            smty = Convert.ToString(Request["smt"]) + "";
             if (smty.Length > 5 && smty.Substring(0, 5) == "myddl")
             {
                 myddl_change(smty.Substring(6));
@@ -112,7 +110,7 @@ public partial class admin_list : System.Web.UI.Page
         {
             if (((CheckBox)GridView1.Rows[j].FindControl("ckb")).Checked)
             {
-                int yid = System.Convert.ToInt32(GridView1.DataKeys[j].Values["id"]);
+                int yid = Convert.ToInt32(GridView1.DataKeys[j].Values["id"]);
                 sql = "insert into cs_st (tlbm,tx,审核,优先,难度,题干,答案,参考,计分标准,选项,picture,p_picture) select tlbm,tx,审核,优先,难度,题干,答案,参考,计分标准,选项,picture,p_picture from cs_tk where id=" + yid;
                 id = MyClass.runsqlInsert(sql);
                 sql = "update cs_st set yid=" + yid + ((defaultset ?? "") != "" ? "," + defaultset : "") + " where id=" + id;
@@ -125,7 +123,7 @@ public partial class admin_list : System.Web.UI.Page
 
     public void exbutton()
     {
-        sql = "Select TITLE,TWORD,parameterval from ff_listxm where lb=3 and fbh=" + System.Convert.ToInt32(mlbm) + " order by BH";
+        sql = "Select TITLE,TWORD,parameterval from ff_listxm where lb=3 and fbh=" + Convert.ToInt32(mlbm) + " order by BH";
         dt3 = MyClass.getdt(sql);
         foreach (DataRow dtr3 in dt3.Rows)
         {            
@@ -159,12 +157,12 @@ public partial class admin_list : System.Web.UI.Page
         foreach (DataRow dtr in dt_xm.Rows)
         {
             bf = new BoundField();
-            bf.HeaderText = System.Convert.ToString(dtr["TITLE"]);
-            bf.DataField = System.Convert.ToString(dtr["TWORD"]);
-            bf.SortExpression = System.Convert.ToString(dtr["TWORD"]);
+            bf.HeaderText = Convert.ToString(dtr["TITLE"]);
+            bf.DataField = Convert.ToString(dtr["TWORD"]);
+            bf.SortExpression = Convert.ToString(dtr["TWORD"]);
             if (dtr["Width"] != DBNull.Value)
             {
-                bf.ItemStyle.Width = new Unit(System.Convert.ToString(dtr["width"]));
+                bf.ItemStyle.Width = new Unit(Convert.ToString(dtr["width"]));
             }
             GridView1.Columns.Add(bf);
         }
@@ -256,13 +254,13 @@ public partial class admin_list : System.Web.UI.Page
                 {
                     tcHeader = new TableHeaderCell();
                     Literal litField = new Literal();
-                    litField.Text = System.Convert.ToString(dtr["TITLE"]);
+                    litField.Text = Convert.ToString(dtr["TITLE"]);
                     tcHeader.Controls.Add(litField);
 
                     //为当前列建立下拉列表
                     DropDownList ddl = new DropDownList();
                     ArrayList aarr;
-                    aarr = MyClass.getddlArlist(dt_main, System.Convert.ToString(dtr["tword"]), 10);
+                    aarr = MyClass.getddlArlist(dt_main, Convert.ToString(dtr["tword"]), 10);
 
                     ddl.DataSource = aarr;
                     ddl.DataBind();
@@ -295,7 +293,7 @@ public partial class admin_list : System.Web.UI.Page
     {
         string field = idstr.Substring(idstr.IndexOf('_') + 1);
         string ddlname = "GridView1$ctl01$" + field;
-        str = System.Convert.ToString(Request[ddlname]);
+        str = Convert.ToString(Request[ddlname]);
         if (str != "<全部>")
         {
             DataTable dt = dt_main.Clone();
