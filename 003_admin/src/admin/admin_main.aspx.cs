@@ -988,7 +988,7 @@ public partial class admin_main : System.Web.UI.Page, System.Web.SessionState.IR
             }
             fdt.Rows.Add(fdtr);
             insert += 1;
-            tp = (int)(((row - 3) * 100) / (drange - 3));
+            tp = ((row - 3) * 100) / (drange - 3);
             if (tp > prog)
             {
                 prog = tp;

@@ -49,9 +49,9 @@ public partial class teacher_djlist : System.Web.UI.Page
       foreach (DataColumn dc in dt_main.Columns)
       {
         bf = new BoundField();
-        bf.HeaderText = Convert.ToString(dc.ColumnName);
-        bf.DataField = Convert.ToString(dc.ColumnName);
-        bf.SortExpression = Convert.ToString(dc.ColumnName);
+        bf.HeaderText = dc.ColumnName;
+        bf.DataField = dc.ColumnName;
+        bf.SortExpression = dc.ColumnName;
         this.GridView1.Columns.Add(bf);
       }
     }
@@ -69,7 +69,7 @@ public partial class teacher_djlist : System.Web.UI.Page
     bool addRow = false;
     if (dt_main.Rows.Count == 0)
     {
-      dt_main.Rows.Add(new object[0]);
+      dt_main.Rows.Add();
       addRow = true;
     }
 
@@ -180,7 +180,7 @@ public partial class teacher_djlist : System.Web.UI.Page
             e.Row.Attributes.CssStyle.Add("cursor", "hand");
 
             int dtindex = Convert.ToInt16(this.ViewState["dtindex"]);
-            int row_index = (int)(dtindex % GridView1.PageSize);
+            int row_index = dtindex % GridView1.PageSize;
             if (e.Row.RowIndex == row_index)
             {
                 e.Row.BackColor = System.Drawing.Color.Yellow;
