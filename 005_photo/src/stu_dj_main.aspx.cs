@@ -557,7 +557,7 @@ public class stu_dj_main : System.Web.UI.Page, System.Web.SessionState.IRequires
         string exstr = null;
         if (dttype == 4)
         {
-            exstr = string.Concat(dtr_cs["pflog"]);
+            exstr = Convert.ToString(dtr_cs["pflog"]);
             Response.Write("<table width='100%' border='1' ><tr><td style='width: 450px'>");
             Response.Write("姓名:" + dtr_cs["username"] + "\u3000身份号:" + dtr_cs["usersfh"]);
             Response.Write("\u3000考场记录</td><td><input name='cclog' value='" + dtr_cs["cclog"].ToString() + "' style='width: 100%'/>");
@@ -590,11 +590,11 @@ public class stu_dj_main : System.Web.UI.Page, System.Web.SessionState.IRequires
                 }
                 else if (smty == "exit_2")
                 {
-                    if (string.Concat(ViewState["djt_dj"]) != "")
+                    if (Convert.ToString(ViewState["djt_dj"]) != "")
                     {
                         djm_dj = Regex.Split(Regex.Split(ViewState["djt_dj"].ToString(), "@/B")[txxh], tx < 4 ? ";" : "@/C");
                     }
-                    if (string.Concat(ViewState["djt_pj"]) != "")
+                    if (Convert.ToString(ViewState["djt_pj"]) != "")
                     {
                         djm_pj = Regex.Split(Regex.Split(Regex.Split(ViewState["djt_pj"].ToString(), "@/B")[txxh], "]")[1], ";");
                     }
@@ -636,9 +636,9 @@ public class stu_dj_main : System.Web.UI.Page, System.Web.SessionState.IRequires
         {
             Response.Write("<tr><td height='50' width='30'></td><td height='50' class='menu_title' ><div id='system_logo'><img src='../showimg.aspx?source=" + stsource + "&field=picture&id=" + dtr["id"] + "' /></div></td></tr>");
         }
-        if (string.Concat(dtr["p_picture"]) != "")
+        if (Convert.ToString(dtr["p_picture"]) != "")
         {
-            string[] pictures = string.Concat(dtr["P_picture"]).Split(',');
+            string[] pictures = Convert.ToString(dtr["P_picture"]).Split(',');
             for (i = 0; i < pictures.Length; i++)
             {
                 Response.Write("<tr><td height='50' width='30'></td><td height='50' class='menu_title' ><div id='system_logo'><img src='../images/cst/" + pictures[i] + "' /></div></td></tr>");
@@ -892,34 +892,30 @@ public class stu_dj_main : System.Web.UI.Page, System.Web.SessionState.IRequires
 
     public static long[] ipstrtoads(string IPrang)
     {
-        long[] result;
         try
         {
             long[] range = new long[2];
             string[] parts = IPrang.Split('-');
             range[0] = iptovalue(parts[0]);
             range[1] = iptovalue(parts[1]);
-            result = range;
+            return range;
         }
         catch
         {
-            result = new long[2];
+            return new long[2];
         }
-        return result;
     }
 
     public static long iptovalue(string IPstr)
     {
-        long result;
         try
         {
             string[] parts = IPstr.Split('.');
-            result = Convert.ToInt64(parts[0]) * 1000000000L + Convert.ToInt32(parts[1]) * 1000000 + Convert.ToInt32(parts[2]) * 1000 + Convert.ToInt32(parts[3]);
+            return Convert.ToInt64(parts[0]) * 1000000000L + Convert.ToInt32(parts[1]) * 1000000 + Convert.ToInt32(parts[2]) * 1000 + Convert.ToInt32(parts[3]);
         }
         catch
         {
-            result = 0L;
+            return 0L;
         }
-        return result;
     }
 }
