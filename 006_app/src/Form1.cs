@@ -58,7 +58,7 @@ namespace WindowsFormsApplication1
         private void Timer_copy(int period)
         {
             Timer timer = new Timer();
-            timer.Interval = Convert.ToInt32(period * 1000);
+            timer.Interval = period * 1000;
             timer.Enabled = true;
             timer.Tick += new EventHandler(datacopy_Tick);
         }
@@ -186,10 +186,10 @@ namespace WindowsFormsApplication1
         private void Timer_Tick(object sender,EventArgs e)
         {
             ((Timer)sender).Stop();
-            string tt=((Timer)sender).Tag.ToString();
-            int n = int.Parse(tt.Split('_')[0]);
-            int period = int.Parse(tt.Split('_')[1]);
-            DateTime due = Convert.ToDateTime(dt.Rows[n]["stdate"]).AddMinutes(period == 2 ? 0 : Convert.ToInt16(dt.Rows[n]["period"]));
+            string tag=((Timer)sender).Tag.ToString();
+            int n = int.Parse(tag.Split('_')[0]);
+            int csjd = int.Parse(tag.Split('_')[1]);
+            DateTime due = Convert.ToDateTime(dt.Rows[n]["stdate"]).AddMinutes(csjd == 2 ? 0 : Convert.ToInt16(dt.Rows[n]["period"]));
             if (due > DateTime.Now)//还没到时间: 再定时
             {
                 ((Timer)sender).Interval = Convert.ToInt32(Math.Min((due - DateTime.Now).TotalMilliseconds + 1, int.MaxValue));
@@ -201,7 +201,7 @@ namespace WindowsFormsApplication1
             conn2.Open();
             for (int s = 0; s < 3; s++)
             {
-                OleDbCommand cmd = new OleDbCommand("update cs_cs set " + (period == 2 ? "bdate" : "edate") + "=now(),csjd=" + period + " where bm=?", conn2);
+                OleDbCommand cmd = new OleDbCommand("update cs_cs set " + (csjd == 2 ? "bdate" : "edate") + "=now(),csjd=" + csjd + " where bm=?", conn2);
                 cmd.Parameters.AddWithValue("?", xmbm);
                 cmd.ExecuteNonQuery();
                 System.Threading.Thread.Sleep(1000);
